@@ -6,7 +6,6 @@ using MediaPlayer = System.Windows.Media.MediaPlayer;
 using System.Windows.Media;
 using MessageBox = System.Windows.MessageBox;
 using System.Data.SQLite;
-using Excel = Microsoft.Office.Interop.Excel;
 
 namespace QuranApp
 {

@@ -1,5 +1,3 @@
-using QuranApp.Base;
-using QuranApp.Complexity;
 using QuranApp.sqliteModal;
 using System;
 using System.Collections.Generic;
