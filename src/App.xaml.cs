@@ -101,6 +101,7 @@ namespace QuranApp
             // log4net is configured only here. The second-instance path above returns before
             // reaching it.
             XmlConfigurator.Configure();
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
            
             
             Settings.setLog("Application Startup", null, Settings.LogTypes.INFO);
@@ -126,8 +127,21 @@ namespace QuranApp
             }
         }
 
+        /// <summary>
+        /// Brings the main window of the instance that is already running to the front.
+        /// </summary>
         void ShowExistingWindow()
         {
+            System.Diagnostics.Process current = System.Diagnostics.Process.GetCurrentProcess();
+            foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcessesByName(current.ProcessName))
+            {
+                if (process.Id != current.Id && process.MainWindowHandle != IntPtr.Zero)
+                {
+                    ShowWindow(process.MainWindowHandle, SW_SHOWNORMAL);
+                    SetForegroundWindow(process.MainWindowHandle);
+                    break;
+                }
+            }
         }
 
 

@@ -264,9 +264,9 @@ namespace QuranApp
                 // afterwards, so changes made in the dialog are picked up.
                 metroWindow.ShowDialog();
 
-                // The first Frame found under the main window must host a Page1 for the font
-                // refresh to run. Otherwise the call throws, and the catch below logs it.
-                var MainPage = Application.Current.MainWindow.FindChildren<Frame>(false).FirstOrDefault().Content as Page1;
+                // The first Frame found under the main window hosts the reading page, whose fonts
+                // are refreshed.
+                var MainPage = Application.Current.MainWindow.FindChildren<Frame>(false).FirstOrDefault().Content as Pages.MainPage;
                 MainPage.FillFonts("", 0);
             }
             catch (Exception ex)
@@ -533,9 +533,8 @@ namespace QuranApp
 
                 metroWindow.ShowDialog();
 
-                // Same font refresh as after the settings dialog, with the same requirement on the
-                // first Frame.
-                var MainPage = Application.Current.MainWindow.FindChildren<Frame>(false).FirstOrDefault().Content as Page1;
+                // Same font refresh as after the settings dialog.
+                var MainPage = Application.Current.MainWindow.FindChildren<Frame>(false).FirstOrDefault().Content as Pages.MainPage;
                 MainPage.FillFonts("", 0);
             }
             catch (Exception)

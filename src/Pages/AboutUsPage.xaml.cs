@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,6 +13,9 @@ namespace QuranApp.Pages
         public AboutUsPage()
         {
             InitializeComponent();
+            AssemblyName assembly = Assembly.GetExecutingAssembly().GetName();
+            txtMain.Text = assembly.Name + " " + assembly.Version + Environment.NewLine +
+                "برنامج لقراءة القرآن الكريم وتدبره: قراءة الصفحات، والبحث بالجذر والكلمة والنمط، والتحليل الصرفي، وعدّ الحروف وأوزانها، والعلامات والمذكرات، والقرّاء، والمعاجم، والترجمات.";
         }
 
         private void mainGrid_Loaded(object sender, RoutedEventArgs e)

@@ -3,6 +3,7 @@ namespace QuranApp.Pages
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using System.Configuration;
     using System.Data.Entity;
     using System.IO;
     using System.Linq;
@@ -210,6 +211,13 @@ namespace QuranApp.Pages
                     Title = "عبدالله بصفر",
                     TypeID = this.getType(model, 15),
                 });
+
+                // Each reader's audio archive on the content server; App.config's "ReadersPath"
+                // holds the address format with the reader's ID.
+                foreach (readers reader in list)
+                {
+                    reader.Path = new Uri(new Uri(ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(ConfigurationManager.AppSettings["ReadersPath"], reader.ID)).ToString();
+                }
             }
             catch (Exception ex)
             {

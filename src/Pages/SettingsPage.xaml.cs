@@ -121,8 +121,8 @@ namespace QuranApp.Pages
             }
         }
         /// <summary>
-        /// Live preview only, with nothing saved until Save. It targets Page1 in the first Frame of
-        /// the main window, and any other content throws into the empty catch. The "#" separates
+        /// Live preview only, with nothing saved until Save. It targets the reading page in the
+        /// first Frame of the main window, and any other content throws into the empty catch. The "#" separates
         /// the font folder from the family name in a WPF font URI.
         /// </summary>
         private void cmbFontFamily_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -133,7 +133,7 @@ namespace QuranApp.Pages
                 int fontFamily = int.Parse(cmbFontFamily.SelectedValue.ToString());
                 var frm = TreeHelper.FindChildren<Frame>(Application.Current.MainWindow, false).FirstOrDefault();
 
-                (frm.Content as Page1).FillFonts("/Resources/Fonts/#" + FontsNames.getFontNameByValue(fontFamily).Font_Name, fontSize);
+                (frm.Content as MainPage).FillFonts("/Resources/Fonts/#" + FontsNames.getFontNameByValue(fontFamily).Font_Name, fontSize);
             }
             catch (Exception)
             {
@@ -151,7 +151,7 @@ namespace QuranApp.Pages
                 int fontFamily = int.Parse(cmbFontFamily.SelectedValue.ToString());
                 var frm = TreeHelper.FindChildren<Frame>(Application.Current.MainWindow, false).FirstOrDefault();
 
-                (frm.Content as Page1).FillFonts("/Resources/Fonts/#" + FontsNames.getFontNameByValue(fontFamily).Font_Name, fontSize);
+                (frm.Content as MainPage).FillFonts("/Resources/Fonts/#" + FontsNames.getFontNameByValue(fontFamily).Font_Name, fontSize);
 
             }
             catch (Exception)

@@ -5,13 +5,16 @@ using System.Net.NetworkInformation;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Media;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace QuranApp.Utilities
 {
     /// <summary>
-    /// General helpers: Arabic text rules, the visual-tree walks and small conversions.
+    /// General helpers: Arabic text rules, the visual-tree walks and small conversions. The tree
+    /// walks constrain T to a class, not to DependencyObject, so this class also loads where WPF
+    /// does not run (the tests on .NET).
     /// </summary>
     public static class GeneralFunctions
     {
@@ -120,7 +123,7 @@ namespace QuranApp.Utilities
         }
 
         /// <summary>The nearest ancestor of type T in the visual tree (the logical tree where there is no visual parent), or null.</summary>
-        public static T FindParent<T>(this DependencyObject child) where T : DependencyObject
+        public static T FindParent<T>(this DependencyObject child) where T : class
         {
             DependencyObject parent = child;
             do
@@ -132,13 +135,13 @@ namespace QuranApp.Utilities
         }
 
         /// <summary>The first descendant of type T in the visual tree, or null.</summary>
-        public static T FindVisualChild<T>(this DependencyObject parent) where T : DependencyObject
+        public static T FindVisualChild<T>(this DependencyObject parent) where T : class
         {
             return FindVisualChildren<T>(parent).FirstOrDefault();
         }
 
         /// <summary>Every descendant of type T in the visual tree, depth first.</summary>
-        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject parent) where T : DependencyObject
+        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject parent) where T : class
         {
             if (parent == null)
                 yield break;
@@ -146,10 +149,16 @@ namespace QuranApp.Utilities
             {
                 DependencyObject child = VisualTreeHelper.GetChild(parent, i);
                 if (child is T)
-                    yield return (T)child;
+                    yield return child as T;
                 foreach (T descendant in FindVisualChildren<T>(child))
                     yield return descendant;
             }
+        }
+
+        /// <summary>Redraws the element now: waits on the dispatcher until the render work is done.</summary>
+        public static void Refresh(this UIElement uiElement)
+        {
+            uiElement.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, new Action(delegate { }));
         }
     }
 }

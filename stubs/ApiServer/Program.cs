@@ -15,6 +15,8 @@
 //   GET  api/majaz/pagination?sura=&ayah=&direction=
 //   GET  api/mojam?root=                                  { mojamApi, Status }, grouped by dictionary
 //   POST api/feedback   body { "Text": "..." }
+//   GET  api/readers/{id}.zip                             a reciter's audio archive: data/silence.mp3
+//                                                         as the first verse (001001.mp3)
 // Status is 1 when the list has entries and 0 when it is empty.
 // Pagination: direction 1 moves to the nearest verse after the given one, 2 to the nearest verse
 // before it, in (sura, ayah) order, among the verses that have entries of that kind (for a
@@ -77,6 +79,17 @@ app.MapGet("/api/mojam", (string root) =>
     return new { mojamApi = list, Status = list.Count > 0 ? 1 : 0 };
 });
 
+app.MapGet("/api/readers/{id:int}.zip", (int id) =>
+{
+    using var archive = new MemoryStream();
+    using (var zip = new System.IO.Compression.ZipArchive(archive, System.IO.Compression.ZipArchiveMode.Create, true))
+    {
+        using var entry = zip.CreateEntry("001001.mp3").Open();
+        using var sound = File.OpenRead(Path.Combine(dataDir, "silence.mp3"));
+        sound.CopyTo(entry);
+    }
+    return Results.File(archive.ToArray(), "application/zip", id.ToString("00") + ".zip");
+});
 app.MapPost("/api/feedback", (Feedback feedback) =>
 {
     lock (feedbackLock)

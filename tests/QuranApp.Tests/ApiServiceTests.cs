@@ -209,6 +209,23 @@ namespace QuranApp.Tests
         }
 
         [Fact]
+        public async Task ReaderArchive_AtTheConfiguredAddress_ExtractsItsSoundFiles_J21()
+        {
+            // ReadersPage.GetReadersList builds the address so, and the download handler extracts
+            // the archive into the reader's folder.
+            string url = new Uri(new Uri(ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(ConfigurationManager.AppSettings["ReadersPath"], 7)).ToString();
+            string folder = Path.Combine(Path.GetTempPath(), "QuranAppTests-" + Guid.NewGuid().ToString("N"), "07");
+            Directory.CreateDirectory(folder);
+            string archive = Path.Combine(folder, Guid.NewGuid() + ".zip");
+            using (var client = new HttpClient())
+                File.WriteAllBytes(archive, await client.GetByteArrayAsync(url + "?q=" + Guid.NewGuid()));
+
+            GeneralFunctions.ExtractZipFile(archive, string.Empty, folder);
+
+            Assert.True(new FileInfo(Path.Combine(folder, "001001.mp3")).Length > 0);
+        }
+
+        [Fact]
         public async Task NoServer_GivesTheCallersFailureValues()
         {
             string baseUrl = ConfigurationManager.AppSettings["ApiBaseUrl"];
