@@ -11,7 +11,6 @@ using QuranApp.sqliteModal;
 using System.Data.Entity;
 using MahAppsControl = MahApps.Metro.Controls;
 using System.Windows.Forms;
-using QuranApp.Entities.Printing;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Net.Http;

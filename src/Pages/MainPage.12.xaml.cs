@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Windows.Controls.Primitives;
-using QuranApp.MoshafFilesModal;
 using System.Windows.Data;
 using System.Data.Entity;
 using System.Security.Cryptography;

@@ -1,4 +1,3 @@
-using AlMutadaber.Utilities;
 using QuranApp.Entities;
 using QuranApp.Utilities;
 using System;
@@ -8,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Interop;
-using HtmlAgilityPack;
 using static QuranApp.Utilities.Settings;
 using System.Data.Entity;
 using QuranApp.sqliteModal;
@@ -16,7 +14,6 @@ using System.Windows.Threading;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Facebook;
 
 
 namespace QuranApp.Pages

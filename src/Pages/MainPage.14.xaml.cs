@@ -7,7 +7,6 @@ using System.Windows.Data;
 using System.Windows.Interop;
 using System.Windows.Shell;
 using System.Windows.Threading;
-using HtmlAgilityPack;
 using log4net;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;

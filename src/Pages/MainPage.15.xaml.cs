@@ -1,9 +1,6 @@
 using MahApps.Metro;
 using MahApps.Metro.Controls.Dialogs;
-using QuranApp.Application;
 using QuranApp.Entities;
-using QuranApp.Pages.SearchBy_Lists;
-using QuranApp.Platform.Dialog;
 using QuranApp.sqliteModal;
 using QuranApp.Utilities;
 using System;

@@ -8,25 +8,13 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Facebook;
 using MahApps.Metro.Controls;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using QuranApp.Entities;
-using QuranApp.Entities.Search;
-using QuranApp.FastCopyReplaceText;
-using QuranApp.GlobalDictionaryService;
-using QuranApp.QuranServiceReference;
 using QuranApp.Utilities;
 using QuranApp.Utilities.SoundsControl;
-using QuranApp.Utilities.SoundsControl.Downloader;
-using QuranApp.Utilities.SoundsControl.SoundTypes;
-using QuranApp.SearchWindow;
-using QuranApp.Utilities.FileSupportsType;
 using QuranApp.sqliteModal;
-using QuranApp.Pages.DialogBoxes;
-using QuranApp.SearchDictionary;
-using QuranApp.Utilities.Export;
 
 namespace QuranApp.Pages
 {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using QuranApp.Entities;
-using QuranApp.Queries;
 using QuranApp.sqliteModal;
 using QuranApp.Utilities;
 
@@ -18,54 +17,15 @@ namespace QuranApp.Pages
     /// </summary>
     public partial class MainPage : Page
     {
-        public async System.Threading.Tasks.Task<int> ShowQuranPageInBackground(long SuraSeleted, int PageNo, long AyahSeleted, bool colorSelected = false, bool isDownloadSort = false)
+        /// <summary>
+        /// Shows the paragraphs fillPageData built from list, then sets the current page, the page
+        /// buttons and the selection totals, and scrolls to the chosen verse.
+        /// </summary>
+        public async System.Threading.Tasks.Task<int> ShowQuranPageInBackground(List<SurahAyahTemp> list, List<Paragraph> paragraphList, long SuraSeleted, int PageNo, long AyahSeleted, bool isDownloadSort = false)
         {
-            List<SurahAyahTemp> list;
-            if (colorSelected)
-            {
-                var listAll = RasmQueries.SearchInPage(PageNo, "%%");
-
-                var listDistFalse = listAll.Where(r => r.SearchOccurrenceWords == 0).DistinctBy(r => r.Ayah_ID).OrderBy(r => r.Ayah_ID);
-                var listDistTrue = listAll.Where(r => r.SearchOccurrenceWords == 1).DistinctBy(r => r.Ayah_ID).OrderBy(r => r.Ayah_ID).ToList();
-
-                // Keeps only the non-matching rows left over once the first one per verse is taken
-                // out, and appends them after the matching rows.
-                var listDiff = listAll.Except(listDistFalse).Where(r => r.SearchOccurrenceWords == 0);
-
-                listDistTrue.AddRange(listDiff);
-
-                list = listDistTrue;
-            }
-            else
-                list = RasmQueries.SearchInPage(PageNo, "%%");
-
-            List<Paragraph> paragraphList = new List<Paragraph>();
-            for (int row = 0; row < list.Count(); row++)
-            {
-                MainPage.DoEvents();
-                SurahAyahTemp surah = null;
-                // A heading paragraph goes before the first row and wherever Sura_ID differs from
-                // the previous row, so rows of one sura must be adjacent.
-                if (row == 0)
-                {
-                    surah = list[row];
-                }
-                if (row > 0)
-                {
-                    if (list[row - 1].Sura_ID != list[row].Sura_ID)
-                    {
-                        surah = list[row];
-                    }
-                }
-                if (surah != null)
-                {
-                    paragraphList.Add(SuraEntity.GetFrameworkElement(surah));
-                }
-                paragraphList.Add(Ayah_WordsEntity.GetFrameworkElementSura(list, row, surah, colorSelected));
-            }
             // The document, buttons and totals are updated inside one dispatcher call, after all
             // paragraphs are built.
-            getMainWindow().Dispatcher.Invoke(() =>
+            Dispatcher.Invoke(() =>
             {
                 txtQuranPage.Document.Blocks.Clear();
                 foreach (var block in paragraphList)

@@ -19,15 +19,15 @@ namespace QuranApp.Pages
         #region Fill Quran Page Data
 
         /// <summary>
-        /// Builds one page of verses into paragraphs. In page mode it uses PageNo; in full-chapter
-        /// mode it uses SuraSeleted and the chapter after it. A value of -1 means none was given.
-        /// Errors are logged rather than thrown, and the result is always 0.
+        /// Builds one page of verses into paragraphs and shows them. In page mode it uses PageNo; in
+        /// full-chapter mode it uses SuraSeleted and the chapter after it. A value of -1 means none
+        /// was given. Errors are logged rather than thrown, and the result is always 0.
         /// </summary>
-        private async Task<int> fillPageData(long SuraSeleted = -1, int PageNo = -1, long AyahSeleted = -1, bool colorSelected = false)
+        public async Task<int> fillPageData(int PageNo = -1, long SuraSeleted = -1, long AyahSeleted = -1, bool colorSelected = false)
         {
             try
             {
-                object focusedControl = System.Windows.Input.Keyboard.FocusedElement as System.Windows.UIElement;
+                focusedControl = System.Windows.Input.Keyboard.FocusedElement as System.Windows.UIElement;
                 Run selectedAyah = null;
                 // When the coloured tab is on its first index, these checkboxes are unticked. Play
                 // stays disabled for the rest of this build.
@@ -319,6 +319,9 @@ namespace QuranApp.Pages
                         lblJuzuNo.Visibility = Visibility.Collapsed;
                     }
 
+                    // The paragraphs go into the page before the highlighted verse is measured below.
+                    await ShowQuranPageInBackground(list, paragraphList, SuraSeleted, PageNo, AyahSeleted, isDownloadSort);
+
                     Dispatcher.Invoke(new Action(() =>
                     {
                         if (selectedAyah != null)
@@ -348,6 +351,14 @@ namespace QuranApp.Pages
                 Settings.setLog("Page1 fillPageData", ex, Settings.LogTypes.ERROR);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// A point of the page text, in the coordinates of this page.
+        /// </summary>
+        private Point transform(Point point)
+        {
+            return txtQuranPage.TranslatePoint(point, this);
         }
 
         #endregion

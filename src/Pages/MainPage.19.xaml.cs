@@ -266,5 +266,13 @@ namespace QuranApp.Pages
                 this.hideLoader();
             }
         }
+
+        /// <summary>
+        /// The analysis window is gone, so the next one is made without closing it first.
+        /// </summary>
+        private void OnWord_Closed(object sender, EventArgs e)
+        {
+            metroWindow = null;
+        }
     }
 }

@@ -9,7 +9,6 @@ using QuranApp.sqliteModal;
 using QuranApp.Utilities;
 using MahApps.Metro.Controls;
 using System.Windows.Media;
-using Facebook;
 using NAudio.Wave;
 using QuranApp.Utilities.SoundsControl;
 

@@ -1,7 +1,5 @@
 using MahApps.Metro.Controls;
 using NAudio.Wave;
-using QuranApp.Classes.HijriDate;
-using QuranApp.shortDS;
 using QuranApp.sqliteModal;
 using QuranApp.Utilities;
 using QuranApp.Utilities.SoundsControl;
@@ -93,7 +91,7 @@ namespace QuranApp.Pages
             {
                 // The loader is hidden after the try block, so it also goes away when the search
                 // throws.
-                await GetMainWindow().showLoader();
+                await GetMainWindow().showLoader(true);
                 string textSearh = txtQuranPage.Selection.Text.Trim();
 
                 var s = txtQuranPage.Selection.Start;
@@ -320,6 +318,18 @@ namespace QuranApp.Pages
             }
         }
 
+
+        /// <summary>
+        /// Draws the current page again, so a bookmark just saved shows in the verse-sign colours.
+        /// Sort index 1 uses the download page number, any other index the regular one.
+        /// </summary>
+        void init()
+        {
+            if (cmbSort.SelectedIndex == 1)
+                fillPageData(_CurrentPageNoDownload, _CurrentSuraNo, -1L, true);
+            else
+                fillPageData(_CurrentPageNo, _CurrentSuraNo, -1L, true);
+        }
 
         /// <summary>
         /// Reads the sura and verse from the Tag of the run that holds the selection start.

@@ -13,11 +13,9 @@ using log4net.Core;
 using System.Reflection.Emit;
 using System.Windows.Documents;
 using System.Windows.Media.TextFormatting;
-using QuranApp.TafweelPages;
 using MahApps.Metro.Controls.Dialogs;
 using System.Windows.Media.Animation;
 using System.Timers;
-using MahApps.Metro.Behaviours;
 using System.Windows.Data;
 
 namespace QuranApp.Pages
@@ -267,6 +265,14 @@ namespace QuranApp.Pages
                 return GetUniqueWordsArabicWord;
             }
             return new List<string>();
+        }
+
+        /// <summary>
+        /// A suggestion matches when it starts with the typed text, compared character by character.
+        /// </summary>
+        private bool IsSearchMatch(string candidate, string query)
+        {
+            return candidate.StartsWith(query, StringComparison.Ordinal);
         }
         private void blockSearch_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {

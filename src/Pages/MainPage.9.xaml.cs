@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using MahApps.Metro.Controls.Dialogs;
 
 using QuranApp.Entities;
-using QuranApp.Languages;
 using QuranApp.sqliteModal;
 using QuranApp.Utilities;
 

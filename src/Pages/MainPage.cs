@@ -14,6 +14,8 @@ using QuranApp.Entities;
 using NAudio.Wave;
 using System.Data.SQLite;
 using System.Windows.Markup;
+using System.Collections.Generic;
+using System.Windows.Documents;
 namespace QuranApp.Pages
 {
     public partial class MainPage : Page
@@ -111,6 +113,42 @@ namespace QuranApp.Pages
         {
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Background,
                                                   new Action(delegate { }));
+        }
+
+        /// <summary>
+        /// The coloured runs of a verse (SurahAyahTemp.GetSearchedColor) shown as the inlines of a
+        /// result row's TextBlock.
+        /// </summary>
+        public static readonly DependencyProperty InlinesSourceProperty = DependencyProperty.RegisterAttached(
+            "InlinesSource", typeof(object), typeof(MainPage), new PropertyMetadata(null, OnInlinesSourceChanged));
+
+        public static object GetInlinesSource(DependencyObject element)
+        {
+            return element.GetValue(InlinesSourceProperty);
+        }
+
+        public static void SetInlinesSource(DependencyObject element, object value)
+        {
+            element.SetValue(InlinesSourceProperty, value);
+        }
+
+        private static void OnInlinesSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TextBlock textBlock = d as TextBlock;
+            if (textBlock == null)
+                return;
+            textBlock.Inlines.Clear();
+            IEnumerable<Run> runs = e.NewValue as IEnumerable<Run>;
+            if (runs == null)
+                return;
+            foreach (Run run in runs.ToList())
+            {
+                // A run sits in one TextBlock at a time: a recycled row takes it from the old one.
+                TextBlock oldTextBlock = run.Parent as TextBlock;
+                if (oldTextBlock != null)
+                    oldTextBlock.Inlines.Remove(run);
+                textBlock.Inlines.Add(run);
+            }
         }
     }
 }

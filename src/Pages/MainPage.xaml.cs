@@ -16,7 +16,6 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Facebook;
 using QuranApp.Entities;
 using Color = System.Windows.Media.Color;
 using QuranApp.Controls;
@@ -71,7 +70,7 @@ namespace QuranApp.Pages
             this.Dispatcher.Invoke((Action)(() =>
             {
                 //global loader
-                getMainWindow().showLoader();
+                getMainWindow().showLoader(true);
             }), System.Windows.Threading.DispatcherPriority.Background);
         }
         private void hideLoader()
@@ -104,7 +103,7 @@ namespace QuranApp.Pages
                     this.Dispatcher.Invoke((Action)(() =>
                     {
                         //global loader
-                        getMainWindow().showLoader();
+                        getMainWindow().showLoader(true);
                     }), System.Windows.Threading.DispatcherPriority.Background);
 
                     // All fill calls run in one synchronous UI-thread callback, so the worker
@@ -115,8 +114,8 @@ namespace QuranApp.Pages
                         {
                             fillMojams();
                             fillTranslations();
-                            fillMajaz();
-                            fillIrab();
+                            fillMagazs();
+                            fillIrabs();
                             fillSura();
 
                             // A saved sura and ayah are used only when both are nonzero; otherwise
@@ -133,8 +132,8 @@ namespace QuranApp.Pages
                             // Page 1 is drawn only when no page number has been set yet.
                             if (_CurrentPageNo == 0)
                             {
-                                // Not awaited, so the callback returns while the page is still
-                                // being filled.
+                                // Not awaited; nothing in fillPageData waits, so the page is
+                                // filled before the call returns.
                                 fillPageData(1, 1, -1, true);
                             }
                             getMainWindow().showLoader(false);
@@ -276,118 +275,6 @@ namespace QuranApp.Pages
         }
         #endregion
         #region "QuranPageFunctions"
-        /// <summary>
-        /// Returns 0 on every path, including failures, which are only logged.
-        /// </summary>
-        public async Task<int> fillPageData(int PageNo, long SuraSeleted, long AyahSeleted = -1, bool colorSelected = true)
-        {
-            try
-            {
-                var tmpData = new SurahAyahTemp();
-                var res = await Task.Run(() =>
-                {
-                    var x = 0;
-                    if (SuraSeleted > 0)
-                    {
-                        tmpData = db.SurahAyahTemp.Where(r => r.Sura_ID == SuraSeleted && r.Ayah_ID == AyahSeleted).FirstOrDefault();
-                        // A selected ayah whose Row_ID falls outside the
-                        // firstAyahPage..LastAyahPage range makes the page jump to its sura.
-                        if (tmpData.Row_ID > LastAyahPage || tmpData.Row_ID < firstAyahPage)
-                        {
-                            x = 1;
-                        }
-                    }
-
-                    if (x == 1)
-                    {
-                        // The PageNo passed in is replaced by the page of a row of the selected
-                        // sura.
-                        SurahAyahTemp itemAyah = this.db.SurahAyahTemp.FirstOrDefault(a => a.Sura_ID == SuraSeleted);
-                        PageNo = itemAyah.Page;
-                    }
-                    _CurrentPageNo = PageNo;
-
-                    lblPageNo.Content = PageNo;
-
-                    // Ordering by Juz first makes a page that spans two parts show the lower part
-                    // number.
-                    SurahAyahTemp Juzsa = db.SurahAyahTemp.OrderBy(r => r.Juz).FirstOrDefault(a => a.Page == PageNo);
-                    lblJuzuNo.Content = Juzsa.Juz;
-                    var surahs = db.SurahAyahTemp.Where(a => a.Page == PageNo).DefaultIfEmpty(null).ToList();
-                    // One group per sura on the page, so a page where one sura ends and the next
-                    // begins gives two groups.
-                    var groupingAyahs = surahs.GroupBy(a => a.Sura_ID).ToList();
-                    var suraletters = "";
-
-                    foreach (var group in groupingAyahs)
-                    {
-                            // Each sura block on the page starts with a blank paragraph.
-                            txtQuranPage.Document.Blocks.Add(new Paragraph(new Run("\n")));
-                            Surah tmpsura = db.SurahSet.FirstOrDefault(a => a.Sura_ID == group.Key);
-                            tmpData = group.FirstOrDefault(a => a.Page == PageNo);
-                            // With several suras on the page every one gets a separator; with a
-                            // single sura it is drawn only when the sura starts on this page and
-                            // IsFullPage is 0.
-                            if (groupingAyahs.Count() > 1)
-                            {
-                                texrRunSeperator(group);
-                            }
-                            else
-                            {
-                                //else when one only
-                                if (Settings.IsFullPage == 0 && tmpData.Ayah_ID == 1)
-                                {
-                                    texrRunSeperator(group);
-                                }
-                            }
-                        suraletters = "";
-                        foreach (var rec in group.OrderBy(a => a.Row_ID).Where(a => a.Page == PageNo))
-                        {
-                            // Rows with an Ayah_ID of 999 or more are not drawn as verses.
-                            if (rec.Ayah_ID < 999)
-                            {
-                                var ws = " ";
-                                if (suraletters.Length > 0)
-                                {
-                                    if (suraletters.Substring(suraletters.Length - 1) == "؟" || suraletters.Substring(suraletters.Trim().Length - 1) == "؟" || suraletters.Trim().EndsWith("وكان ﺗﺤت ﻋﻴﻦ") ||
-                                        suraletters.Trim().EndsWith("كان ﺗﺤت ﻋﻴﻦ"))
-                                    {
-                                        ws = " ";
-                                    }
-                                    else
-                                    {
-                                        ws = "  ";
-                                    }
-                                }
-                                else ws = "";
-                                // Each verse is its own paragraph, followed by its number in
-                                // Arabic digits inside ornate brackets.
-                                txtQuranPage.Document.Blocks.Add(new Paragraph(new Run(ws + rec.ArabicText + " ﴿" + GeneralFunctions.convertDigitNumToAra(rec.Ayah_ID.ToString()) + "﴾"
-                                    + " ")
-                                    {
-                                        // GoToAyah finds verses by matching this exact
-                                        // "sura##ayah" form.
-                                        Tag = rec.Sura_ID + "##" + rec.Ayah_ID
-                                    }));
-                            }
-                        }
-                    }
-                    return x;
-                });
-                // The loader is shown and then hidden at once, unless the load worker is still
-                // busy; during the first load the worker hides it.
-                showLoader();
-                if (workerOnLoad!=null && workerOnLoad.IsBusy!=true) hideLoader();
-                return 0;
-            }
-            catch (Exception ex)
-            {
-                showLoader();
-                Settings.setLog("Page1 fillPageData", ex, Settings.LogTypes.ERROR);
-                hideLoader();
-                return 0;
-            }
-        }
         private void GoToAyah(int SuraID, int AyahID, Inline selected = null)
         {
             try
@@ -545,58 +432,6 @@ namespace QuranApp.Pages
                 Settings.setLog("Page1 btnSearchReset_Click", ex, Settings.LogTypes.ERROR);
             }
          
-        }
-        private async void btnSearchRoot_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                try
-                {
-                    var settings = new MetroDialogSettings()
-                    {
-                        NegativeButtonText = "إلغاء",
-                        AnimateShow = false,
-                        AnimateHide = false
-                    };
-                    var controller = await DialogManager.ShowProgressAsync(TreeHelper.TryFindParent<MetroWindow>(this), "الرجاء الإنتظار ...", "يتم إحضار البيانات!", false, settings);
-                    await Task.Run(() =>
-                    {
-                        switchFullSura.IsChecked = true;
-                        switchDifferenceQuranDrawing.IsChecked = true;
-
-                        // Text that splits on a space into more than one part falls back to the
-                        // plain word search, so "قال " with a trailing space also goes there.
-                        if (txtSearch.Text.Split(' ').Length > 1)
-                        {
-                            cmbSearch.SelectedIndex = 0;
-                            BtnSearch_Click(null, null);
-                            return;
-                        }
-                        // Root search is search mode 3 and search type 3.
-                        if (cmbSearch.SelectedIndex != 3) cmbSearch.SelectedIndex = 3;
-                        searchedStr = txtSearch.Text.Trim();
-                        searchedType = 3;
-                        if (previewData() == 0) openNoFoundDataMsg(0);
-                    });
-                    if (settings != null) await controller.CloseAsync();
-                }
-                catch (Exception ex)
-                {
-                }
-            }
-            catch (Exception ex)
-            {
-                MetroDialogSettings customDialog = new MetroDialogSettings()
-                {
-                    AffirmativeButtonText = "إغلاق",
-                    AnimateShow = true,
-                    AnimateHide = false
-                };
-                ;
-                System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية"
-                        , System.Windows.MessageBoxButton.OK);
-                Settings.setLog("Page1 btnSearchRoot_Click", ex, Settings.LogTypes.ERROR);
-            }
         }
         #endregion
 
@@ -807,6 +642,13 @@ namespace QuranApp.Pages
         private int SelectionRowsletterCountSearch = 0;
         private int SelectionRowsletterValuesSearch = 0;
         private bool isChangeSelectionTextSearch = false;
+        // Set after a search from the search box; nothing reads them.
+        private int event_brefore_esno = 0;
+        private int event_brefore_esno_isEdit = 0;
+        // The control that had the keyboard focus when the page was drawn gets it back afterwards.
+        private UIElement focusedControl;
+        // The scroll offset of the highlighted verse on the drawn page.
+        private int countVirtualSpace = 0;
         #endregion
     }
 }

@@ -205,8 +205,64 @@ namespace QuranApp.Pages
             return 0;
         }
 
+        /// <summary>
+        /// The verses that hold a word of the typed root, as the reading page's root search finds
+        /// them. The selection box shows the chosen verses without highlights (_searchedStr empty).
+        /// </summary>
         private async Task<int> fillDataRoot()
         {
+            try
+            {
+                var searchStr = "";
+                var SystemFont = new Settings().SystemFont;
+                var SystemFontSize = new Settings().SystemFontSize;
+
+                Dispatcher.Invoke(() =>
+                {
+                    FillFonts(SystemFont, SystemFontSize);
+
+                    txtSelectedAyah.Document.Blocks.Clear();
+                    searchStr = txtSearch.Text.Trim();
+                    _searchedStr = "";
+                    _searchedType = 1;
+                });
+
+                List<SurahAyahTemp> list = await (from su in db.Suras
+                                                  join ay in db.Ayahs on su.Sura_ID equals ay.Sura_ID
+                                                  join ayw in db.Ayah_Words on new { ay.Sura_ID, ay.Ayah_ID } equals new { ayw.Sura_ID, ayw.Ayah_ID }
+                                                  where ayw.Word_Root == searchStr
+                                                  select new SurahAyahTemp
+                                                  {
+                                                      Sura_ID = su.Sura_ID,
+                                                      Sura_Name_Ar = su.Sura_Name_Ar,
+                                                      Sura_Name_En = su.Sura_Name_En,
+                                                      Ayah_ID = ay.Ayah_ID,
+                                                      Ayah_Text = ay.Ayah_Text,
+                                                      Ayah_Text_2 = ay.Ayah_Text_2,
+                                                      Ayah_Words_Count = ay.Ayah_Words_Count,
+                                                      Ayah_Letter_Count = ay.Ayah_Letter_Count,
+                                                      Ayah_Words_Values = ay.Ayah_Words_Values,
+                                                      SystemFontStyle = SystemFont,
+                                                      SystemFontSizeStyle = SystemFontSize
+                                                  }).Distinct().ToListAsync();
+                list = list.OrderBy(r => r.Sura_ID).ThenBy(r => r.Ayah_ID).ToList();
+
+                var Sura_Group = new ListCollectionView(list);
+                Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("Sura_ID"));
+
+                Dispatcher.Invoke(() =>
+                {
+                    dataGrid.ItemsSource = Sura_Group;
+                    dataGrid.UnselectAll();
+                    FillInfoAll(list);
+                });
+                return list.Count;
+            }
+            catch (Exception ex)
+            {
+                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+            }
+
             return 0;
         }
 

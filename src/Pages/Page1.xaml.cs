@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Data;
 using System.IO;
 using System.Linq;
-using QuranApp.Modal;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Windows;
@@ -14,9 +13,7 @@ using System.Windows.Threading;
 using MahApps.Metro.Controls.Dialogs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using QuranApp.UserControls;
 using QuranApp.Utilities;
-using static MahApps.Metro.ThemeManager;
 using QuranApp.Entities;
 using QuranApp.sqliteModal;
 using Microsoft.Win32;
@@ -24,8 +21,6 @@ using System.Data.Entity;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
-using QuranApp.Modal.HttpApiManagers;
-using QuranApp.Pages.Wiki;
 using System.Windows.Media.Animation;
 using Component = System.ComponentModel.Component;
 using DataGrid = System.Windows.Controls.DataGrid;
@@ -161,6 +156,14 @@ namespace QuranApp.Pages
             // Reached only after an exception; the success path returns earlier.
             hideLoader();
             return 0;
+        }
+
+        /// <summary>
+        /// Drops the previous occurrence groups from the grid before the new ones are bound.
+        /// </summary>
+        private void Sura_Group_Change()
+        {
+            gvResults.ItemsSource = null;
         }
 
     }

@@ -1,6 +1,5 @@
 using QuranApp.Entities;
 using QuranApp.sqliteModal;
-using QuranApp.UserControls;
 using QuranApp.Utilities;
 using System;
 using System.Collections.Generic;

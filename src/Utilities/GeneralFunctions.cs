@@ -108,6 +108,25 @@ namespace QuranApp.Utilities
             }
         }
 
+        /// <summary>
+        /// The context menu of a tab: close it, close all, close the others. The menu must be set
+        /// on the tab item itself, because the window's handlers take the tab from PlacementTarget.
+        /// </summary>
+        public static ContextMenu getCloseTabMenu(this MainWindow window)
+        {
+            ContextMenu menu = new ContextMenu();
+            MenuItem close = new MenuItem { Header = "إغلاق" };
+            close.Click += window.CloseTabMenu_Click;
+            MenuItem closeAll = new MenuItem { Header = "إغلاق الكل" };
+            closeAll.Click += window.CloseTabMenuAll_Click;
+            MenuItem closeOthers = new MenuItem { Header = "إغلاق الأخرى" };
+            closeOthers.Click += window.CloseTabMenuOthers_Click;
+            menu.Items.Add(close);
+            menu.Items.Add(closeAll);
+            menu.Items.Add(closeOthers);
+            return menu;
+        }
+
         public static bool CheckConnection()
         {
             return NetworkInterface.GetIsNetworkAvailable();
