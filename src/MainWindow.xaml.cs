@@ -266,7 +266,7 @@ namespace QuranApp
 
                 // The first Frame found under the main window hosts the reading page, whose fonts
                 // are refreshed.
-                var MainPage = Application.Current.MainWindow.FindChildren<Frame>(false).FirstOrDefault().Content as Pages.MainPage;
+                var MainPage = Application.Current.MainWindow.FindChildren<Frame>(false).FirstOrDefault().Content as MainPage;
                 MainPage.FillFonts("", 0);
             }
             catch (Exception ex)
@@ -534,7 +534,7 @@ namespace QuranApp
                 metroWindow.ShowDialog();
 
                 // Same font refresh as after the settings dialog.
-                var MainPage = Application.Current.MainWindow.FindChildren<Frame>(false).FirstOrDefault().Content as Pages.MainPage;
+                var MainPage = Application.Current.MainWindow.FindChildren<Frame>(false).FirstOrDefault().Content as MainPage;
                 MainPage.FillFonts("", 0);
             }
             catch (Exception)
