@@ -108,6 +108,7 @@ namespace QuranApp.Pages
                     
                     Dispatcher.Invoke(() =>
                     {
+                        dataGrid.ItemsSource = Sura_Group;
                     });
                     listSearch = list.ToList();
 

@@ -83,6 +83,7 @@ namespace QuranApp.Pages
 
                 Dispatcher.Invoke(() =>
                 {
+                    dataGrid.ItemsSource = Sura_Group;
                 });
                 listSearch = list.ToList();
                 lblTotalAyah.Content = list.Count();

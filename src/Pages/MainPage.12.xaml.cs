@@ -73,6 +73,7 @@ namespace QuranApp.Pages
                     Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("Sura_ID"));
                     this.Dispatcher.Invoke(() =>
                     {
+                        dataGrid.ItemsSource = Sura_Group;
                     });
                     listSearch = list.ToList();
                     lblTotalAyah.Content = list.Count();

@@ -92,6 +92,7 @@ namespace QuranApp.Pages
 
                     Dispatcher.Invoke(() =>
                     {
+                        dataGrid.ItemsSource = Sura_Group;
                         UriBrushBorder.Visibility = Visibility.Visible;
                         UriBrushBorder.Refresh();
                     });

@@ -105,7 +105,7 @@ namespace QuranApp.Pages
 
                     Dispatcher.Invoke(() =>
                     {
-                        myDataGrid.ItemsSource = Sura_Group;
+                        dataGrid.ItemsSource = Sura_Group;
                     });
 
                     listSearch = list.ToList();

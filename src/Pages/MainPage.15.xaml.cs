@@ -68,6 +68,7 @@ namespace QuranApp.Pages
                         PageNoDownload = ssa.ayah.PageNoDownload,
                         _searchedStr = searchedStr,
                         _searchedType = searchedType,
+                        _indexesWordsSearch = new System.Collections.Generic.List<long>(),
                         Ayah_Words_Values = ssa.ayah.Ayah_Words_Values,
                     }).Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID);
 

@@ -20,8 +20,9 @@ namespace QuranApp.Pages
 
         /// <summary>
         /// Builds one page of verses into paragraphs and shows them. In page mode it uses PageNo; in
-        /// full-chapter mode it uses SuraSeleted and the chapter after it. A value of -1 means none
-        /// was given. Errors are logged rather than thrown, and the result is always 0.
+        /// full-chapter mode it uses SuraSeleted and the chapter after it. A value of -1 (for the sura
+        /// also 0, the unset _CurrentSuraNo) means none was given. Errors are logged rather than
+        /// thrown, and the result is always 0.
         /// </summary>
         public async Task<int> fillPageData(int PageNo = -1, long SuraSeleted = -1, long AyahSeleted = -1, bool colorSelected = false)
         {
@@ -143,7 +144,7 @@ namespace QuranApp.Pages
 
                         firstAyahPage = (int)list[0].Ayah_ID;
                         LastAyahPage = (int)list[list.Count - 1].Ayah_ID;
-                        if (SuraSeleted == -1)
+                        if (SuraSeleted <= 0)
                         {
                             SuraSeleted = firstSuraPage;
                         }
@@ -197,7 +198,7 @@ namespace QuranApp.Pages
                                 // In download order, images are named by download order number
                                 // (e.g. Download/5.png); otherwise they are named by chapter ID.
                                 string imagePath = (cmbSort.SelectedIndex == 1) ? "Download/" + list[i].Sura_Order_Download + ".png" : "Normal/" + list[i].Sura_ID + ".png";
-                                BitmapImage bmp = new BitmapImage(new Uri("pack://application:,,,/" + this.GetType().Assembly.GetName() + ";component/Resources/Images/SuraHeader/" + imagePath));
+                                BitmapImage bmp = new BitmapImage(new Uri("pack://application:,,,/" + this.GetType().Assembly.GetName().Name + ";component/Resources/Images/SuraHeader/" + imagePath));
 
                                 InlineUIContainer ayw = new InlineUIContainer(new System.Windows.Controls.Image()
                                 {

@@ -407,7 +407,7 @@ namespace QuranApp.Pages
                 readers readerObj = new ReadersPage().GetReadersList().Where(r => r.ID == int.Parse(readersSettingObj.Value)).DefaultIfEmpty().FirstOrDefault();
                 // The chapter and verse numbers are each padded to three digits. Example: chapter
                 // 2, verse 5 gives "002005.mp3".
-                string newVoiceFile = "https://www.audio-host.example/voices_ayat/" + readerObj.ID + "/" + sura_Id.ToString("000") + ayah_Id.ToString("000") + ".mp3";
+                string newVoiceFile = new Uri(new Uri(System.Configuration.ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesAyatPath"], readerObj.ID)) + sura_Id.ToString("000") + ayah_Id.ToString("000") + ".mp3";
                 List<string> urlList = new List<string>();
                 urlList.Add(newVoiceFile);
 
@@ -433,12 +433,13 @@ namespace QuranApp.Pages
             {
 
                 // Page audio is picked by the page of the given verse. The file name is the page
-                // number without padding, so page 5 gives "5.wma".
+                // number without padding, so page 5 gives "5.wma", in the reader's folder on the
+                // content server (App.config's "VoicesPagesPath").
                 int PageNO = db.Ayahs.Where(r => r.Sura_ID == sura_Id && r.Ayah_ID == ayah_Id).DefaultIfEmpty().FirstOrDefault().PageNO;
                 CloseWaveOut();
                 TableSettings readersSettingObj = Settings.getSettingByID((int)SettingsList.readerVoice);
                 readers readerObj = new ReadersPage().GetReadersList().Where(r => r.ID == int.Parse(readersSettingObj.Value)).DefaultIfEmpty().FirstOrDefault();
-                string pageFilePath = "https://www.audio-host.example/voices_pages/" + readerObj.ID + "/" + PageNO.ToString() + ".wma";
+                string pageFilePath = new Uri(new Uri(System.Configuration.ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesPagesPath"], readerObj.ID)) + PageNO.ToString() + ".wma";
 
 
 

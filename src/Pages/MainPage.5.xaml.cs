@@ -52,8 +52,9 @@ namespace QuranApp.Pages
                 readers readerObj = new ReadersPage().GetReadersList().Where(r => r.ID == int.Parse(readersSettingObj.Value)).DefaultIfEmpty().FirstOrDefault();
 
 
-                // Each reader's files sit under a folder named by the reader ID.
-                String URL = "https://audio.example/voices_ayat/" + readerObj.ID + "/";
+                // Each reader's files sit under a folder named by the reader ID on the content
+                // server; App.config's "VoicesAyatPath" holds that folder's address format.
+                String URL = new Uri(new Uri(System.Configuration.ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesAyatPath"], readerObj.ID)).ToString();
 
                 List<string> Paths = new List<string>();
 
@@ -508,7 +509,7 @@ namespace QuranApp.Pages
 
                     for (var i = 0; i < searchAyas.Count; i++)
                     {
-                        cmSura.Items.Add(searchAyas[i].Sura_ID);
+                        cmSura.Items.Add(searchAyas[i].Sura_ID.ToString());
                     }
                 }
                 else
@@ -518,7 +519,7 @@ namespace QuranApp.Pages
 
                     for (var i = 0; i < searchAyas.Count; i++)
                     {
-                        cmSura.Items.Add(searchAyas[i].DowenLoadedNo);
+                        cmSura.Items.Add(searchAyas[i].DowenLoadedNo.ToString());
                     }
 
                 }
@@ -566,7 +567,7 @@ namespace QuranApp.Pages
                         cmbAyah.Items.Add(searchAyas[i].Ayah_ID);
                     }
 
-                    cmbAyah.SelectedItem = selectedAyah;
+                    cmbAyah.SelectedItem = (long)selectedAyah;
                 }
                 else
                 {

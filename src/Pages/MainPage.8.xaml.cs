@@ -353,10 +353,10 @@ namespace QuranApp.Pages
 
                     lblLettersCountSearch.Content = SelectionRowsletterCountSearch;
                     lblLettersWeightCountSearch.Content = SelectionRowsletterValuesSearch;
-                    // This branch divides and highlights by a fixed 19, not by Division_Way_Value,
-                    // even though the caption shows the configured divisor. A total weight of 400
-                    // shows "(19 × 21) + 1"; the " + r" part is left out when the remainder is 0.
-                    lblLettersWeightCountSearch19.Content = "(19 × " + SelectionRowsletterValuesSearch / 19 + ")" + (SelectionRowsletterValuesSearch % 19 > 0 ? " + " + (SelectionRowsletterValuesSearch % 19) : "");
+                    // Divided and highlighted by the configured divisor the caption shows. With 19, a
+                    // total weight of 400 shows "(19 × 21) + 1"; the " + r" part is left out when the
+                    // remainder is 0.
+                    lblLettersWeightCountSearch19.Content = "(" + Division_Way_Value + " × " + SelectionRowsletterValuesSearch / Division_Way_Value + ")" + (SelectionRowsletterValuesSearch % Division_Way_Value > 0 ? " + " + (SelectionRowsletterValuesSearch % Division_Way_Value) : "");
                     lblWordsCountSearch.Content = SelectionRowsWordsCountSearch;
 
                     isChangeSelectionTextSearch = false;
@@ -365,9 +365,9 @@ namespace QuranApp.Pages
 
                     // Zero is a multiple of any divisor, so an empty result shows its zero totals
                     // highlighted.
-                    if (SelectionRowsletterCountSearch % 19 == 0) { lblLettersCountSearch.Foreground = Brushes.OrangeRed; } else { lblLettersCountSearch.Foreground = Brushes.Black; }
-                    if (SelectionRowsWordsCountSearch % 19 == 0) { lblWordsCountSearch.Foreground = Brushes.OrangeRed; } else { lblWordsCountSearch.Foreground = Brushes.Black; }
-                    if (SelectionRowsletterValuesSearch % 19 == 0) { lblLettersWeightCountSearch19.Foreground = Brushes.OrangeRed; } else { lblLettersWeightCountSearch19.Foreground = Brushes.Black; }
+                    if (SelectionRowsletterCountSearch % Division_Way_Value == 0) { lblLettersCountSearch.Foreground = Brushes.OrangeRed; } else { lblLettersCountSearch.Foreground = Brushes.Black; }
+                    if (SelectionRowsWordsCountSearch % Division_Way_Value == 0) { lblWordsCountSearch.Foreground = Brushes.OrangeRed; } else { lblWordsCountSearch.Foreground = Brushes.Black; }
+                    if (SelectionRowsletterValuesSearch % Division_Way_Value == 0) { lblLettersWeightCountSearch19.Foreground = Brushes.OrangeRed; } else { lblLettersWeightCountSearch19.Foreground = Brushes.Black; }
 
                 }
                 else

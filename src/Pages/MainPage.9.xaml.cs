@@ -110,8 +110,8 @@ namespace QuranApp.Pages
                     {
                         // Clearing the source first makes the grid drop the previous view before
                         // taking the new one.
-                        dataGridRasm.ItemsSource = null;
-                        dataGridRasm.ItemsSource = Sura_Group;
+                        dataGrid.ItemsSource = null;
+                        dataGrid.ItemsSource = Sura_Group;
                     });
                     listSearch = list.ToList();
                     lblTotalAyah.Content = list.Count();

@@ -292,9 +292,10 @@ namespace QuranApp.Pages
                     txtQuranPage.ScrollToHome();
                     return;
                 }
-                // The scan stops at the first run whose Tag matches. Blocks that are not
-                // paragraphs, inlines that are not runs, and runs without a Tag, such as the blank
-                // separator lines, throw and are skipped by the inner catches.
+                // The scan stops at the first run whose Tag matches, "sura##ayah" or, in the word
+                // view, "sura##ayah##word". Blocks that are not paragraphs and inlines that are not
+                // runs throw and are skipped by the inner catches; runs without a Tag, such as the
+                // blank separator lines, do not match.
                 foreach (Block block in txtQuranPage.Document.Blocks)
                 {
                     try
@@ -304,7 +305,7 @@ namespace QuranApp.Pages
                             try
                             {
                                 Run run2 = (Run)run;
-                                if (run2.Tag.ToString() == SuraID + "##" + AyahID)
+                                if ((run2.Tag + "##").StartsWith(SuraID + "##" + AyahID + "##"))
                                 {
                                     selected = run2;
                                     Keyboard.Focus(txtQuranPage);
@@ -329,7 +330,7 @@ namespace QuranApp.Pages
           txtSearchPopup.IsOpen = false;
             try
             {
-                // Only the first search mode is handled here.
+                // The first search mode is handled here.
                 if (cmbSearch.SelectedIndex == 0)
                 {
                     // Empty text, or a word count of 0, only resets the four counters. A count
@@ -363,6 +364,8 @@ namespace QuranApp.Pages
                         event_brefore_esno_isEdit = 0;
                     }
                 }
+                // Any other mode runs the type chosen in cmbSearch, as Enter in the search box does.
+                else cmbSearch_SelectionChanged(null, null);
             }
             catch (Exception ex)
             {

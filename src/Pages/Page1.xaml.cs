@@ -122,7 +122,7 @@ namespace QuranApp.Pages
                 Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("Sura_ID"));
 
                 Dispatcher.Invoke(() =>
-               { gvResults.ItemsSource = Sura_Group;  });
+               { dataGridRasm.ItemsSource = Sura_Group;  });
 
                 // Maps each spelling found in the verses back to its written form, taking the
                 // first listRasm row that shares it.
@@ -163,7 +163,7 @@ namespace QuranApp.Pages
         /// </summary>
         private void Sura_Group_Change()
         {
-            gvResults.ItemsSource = null;
+            dataGridRasm.ItemsSource = null;
         }
 
     }

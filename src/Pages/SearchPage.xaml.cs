@@ -191,6 +191,8 @@ namespace QuranApp.Pages
                       {
                           rec._searchedStr2 = strSearch;
                           rec._searchedType2 = SearchType;
+                          // The rows kept from listSearch hold their runs cached: rebuild them.
+                          rec._mustUpdate = true;
                           var tmpCol = rec.GetSearchedColor;
                           DoEvents();
                       }

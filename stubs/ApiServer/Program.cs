@@ -17,6 +17,9 @@
 //   POST api/feedback   body { "Text": "..." }
 //   GET  api/readers/{id}.zip                             a reciter's audio archive: data/silence.mp3
 //                                                         as the first verse (001001.mp3)
+//   GET  api/voices_ayat/{id}/{SSSAAA}.mp3                a verse recitation: data/silence.mp3 for each
+//                                                         sample verse (404 for any other)
+//   GET  api/voices_pages/{id}/{page}.wma                 a page recitation: data/silence.wma
 // Status is 1 when the list has entries and 0 when it is empty.
 // Pagination: direction 1 moves to the nearest verse after the given one, 2 to the nearest verse
 // before it, in (sura, ayah) order, among the verses that have entries of that kind (for a
@@ -90,6 +93,12 @@ app.MapGet("/api/readers/{id:int}.zip", (int id) =>
     }
     return Results.File(archive.ToArray(), "application/zip", id.ToString("00") + ".zip");
 });
+app.MapGet("/api/voices_ayat/{id:int}/{verse:regex(^\\d{{6}}$)}.mp3", (int id, string verse) =>
+    translations.Any(t => t.Sura_ID == int.Parse(verse.Substring(0, 3)) && t.Ayah_ID == int.Parse(verse.Substring(3)))
+        ? Results.File(Path.Combine(dataDir, "silence.mp3"), "audio/mpeg")
+        : Results.NotFound());
+app.MapGet("/api/voices_pages/{id:int}/{page:int}.wma", (int id, int page) =>
+    page >= 1 && page <= 604 ? Results.File(Path.Combine(dataDir, "silence.wma"), "audio/x-ms-wma") : Results.NotFound());
 app.MapPost("/api/feedback", (Feedback feedback) =>
 {
     lock (feedbackLock)
