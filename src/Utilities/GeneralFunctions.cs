@@ -84,11 +84,6 @@ namespace QuranApp.Utilities
             return arabic.ToString();
         }
 
-        public static string convertDigitNumToAra(string digits)
-        {
-            return getArabicNumber(digits);
-        }
-
         /// <summary>The first maxLength characters of s, with "..." when it was longer.</summary>
         public static string Truncate(this string s, int maxLength)
         {

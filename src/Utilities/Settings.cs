@@ -44,8 +44,6 @@ namespace QuranApp.Utilities
             TWITTER = 2
         }
 
-        public static int IsFullPage = 0;
-
         private static readonly ILog log = LogManager.GetLogger(typeof(Settings));
 
         /// <summary>The font of the Quran text as a pack-relative family path (setting 2).</summary>
