@@ -7,22 +7,14 @@ using System.Windows.Input;
 namespace MahApps.Metro.Controls
 {
     /// <summary>
-    /// A number box with + and - buttons. Value (null when empty) stays within Minimum..Maximum,
-    /// and each change raises ValueChanged.
+    /// A number box with + and - buttons. Value is null when empty, and each change raises
+    /// ValueChanged. No caller sets bounds, so none are kept.
     /// </summary>
     public class NumericUpDown : UserControl
     {
         public static readonly DependencyProperty ValueProperty =
             DependencyProperty.Register("Value", typeof(double?), typeof(NumericUpDown),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged, CoerceValue));
-
-        public static readonly DependencyProperty MinimumProperty =
-            DependencyProperty.Register("Minimum", typeof(double), typeof(NumericUpDown),
-                new PropertyMetadata(double.MinValue, OnRangeChanged));
-
-        public static readonly DependencyProperty MaximumProperty =
-            DependencyProperty.Register("Maximum", typeof(double), typeof(NumericUpDown),
-                new PropertyMetadata(double.MaxValue, OnRangeChanged));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
 
         private readonly TextBox text = new TextBox { VerticalContentAlignment = VerticalAlignment.Center };
 
@@ -56,18 +48,6 @@ namespace MahApps.Metro.Controls
             set { SetValue(ValueProperty, value); }
         }
 
-        public double Minimum
-        {
-            get { return (double)GetValue(MinimumProperty); }
-            set { SetValue(MinimumProperty, value); }
-        }
-
-        public double Maximum
-        {
-            get { return (double)GetValue(MaximumProperty); }
-            set { SetValue(MaximumProperty, value); }
-        }
-
         /// <summary>
         /// Takes the typed number; text that is not a number is replaced by the current value.
         /// </summary>
@@ -84,24 +64,6 @@ namespace MahApps.Metro.Controls
         private void ShowValue()
         {
             text.Text = Value.HasValue ? Value.Value.ToString() : "";
-        }
-
-        private static object CoerceValue(DependencyObject d, object value)
-        {
-            var box = (NumericUpDown)d;
-            var number = (double?)value;
-            if (!number.HasValue)
-                return null;
-            if (number.Value < box.Minimum)
-                return box.Minimum;
-            if (number.Value > box.Maximum)
-                return box.Maximum;
-            return number;
-        }
-
-        private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            d.CoerceValue(ValueProperty);
         }
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
