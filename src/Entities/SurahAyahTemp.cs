@@ -80,9 +80,11 @@ namespace QuranApp.Entities
                 // Called for its side effect of filling _SearchOccurrenceWords. On the cached path
                 // the counter keeps the value from the last build.
                 getPageData(Sura_ID, Ayah_ID);
-                // Splits the highlight count across the space-separated search terms. Two terms
-                // with 4 highlighted words gives 2. _searchedStr must not be null here.
-                var searchedStrLength = Math.Max(1, _searchedStr.Trim().Split(' ').Length);
+                // The word paths count each highlighted word, so the count is split across the
+                // space-separated search terms: two terms with 4 highlighted words gives 2. The
+                // exact phrase (1) and the pattern (10) count one highlight per hit and are not
+                // split. _searchedStr must not be null here.
+                var searchedStrLength = (_searchedType == 1 || _searchedType == 10) ? 1 : Math.Max(1, _searchedStr.Trim().Split(' ').Length);
                 return (this._SearchOccurrenceWords) / searchedStrLength;
 
             }

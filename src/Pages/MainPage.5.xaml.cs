@@ -490,14 +490,15 @@ namespace QuranApp.Pages
             }
         }
         /// <summary>
-        /// Fills the sura combo. With sort 0 it lists each Sura_ID once. With any other sort it
-        /// lists each DowenLoadedNo once, in ascending order.
+        /// Fills the sura combo with each Sura_ID once: with sort 0 in Mushaf order, with any other
+        /// sort in revelation order (DowenLoadedNo). The chosen sura stays selected.
         /// </summary>
         async Task fillSura()
         {
             try
             {
                 Byte FillSort = byte.Parse(cmbSort.SelectedValue.ToString());
+                object selectedSura = cmSura.SelectedValue;
                 if (FillSort == 0)
                 {
 
@@ -519,10 +520,11 @@ namespace QuranApp.Pages
 
                     for (var i = 0; i < searchAyas.Count; i++)
                     {
-                        cmSura.Items.Add(searchAyas[i].DowenLoadedNo.ToString());
+                        cmSura.Items.Add(searchAyas[i].Sura_ID.ToString());
                     }
 
                 }
+                cmSura.SelectedValue = selectedSura;
 
 
 
@@ -546,14 +548,13 @@ namespace QuranApp.Pages
                 // btnPageGo_Click. It is set back to true only after the fill completes.
                 _MustLoadData = false;
                 int _Sura_ID = int.Parse(cmSura.SelectedValue.ToString());
-                Byte FillSort = byte.Parse(cmbSort.SelectedValue.ToString());
 
-                // Suras 1 and 2 force sort index 0. FillSort was already read above, so this call
-                // still fills using the earlier sort value.
+                // Suras 1 and 2 force sort index 0; FillSort is read after it.
                 if (_Sura_ID == 1 || _Sura_ID == 2)
                 {
                     cmbSort.SelectedIndex = 0;
                 }
+                Byte FillSort = byte.Parse(cmbSort.SelectedValue.ToString());
                 if (FillSort == 0)
                 {
 

@@ -326,7 +326,6 @@ namespace QuranApp.Pages
         #region "Searching"
         private async void BtnSearch_Click(object sender, RoutedEventArgs e)
         {
-            cmbSearch.Opacity = 0;
           txtSearchPopup.IsOpen = false;
             try
             {
@@ -567,6 +566,7 @@ namespace QuranApp.Pages
                 // that was clicked.
                 var stopButton = (Button)g.FindName("btnStopSound");
                 stopButton.Visibility = Visibility.Visible;
+                playingSoundGrid = g;
             }
             catch (Exception ex)
             {
@@ -590,6 +590,7 @@ namespace QuranApp.Pages
             }
             return 1;
         }
+        private Grid playingSoundGrid;
         private void CloseWaveOut(string value="")
         {
             try
@@ -600,6 +601,13 @@ namespace QuranApp.Pages
                     Sounds.StopSound();
                 }
                 btnPageStopSound.Visibility = Visibility.Collapsed;
+                // The row (or sura header) that was playing gets its play button back.
+                if (playingSoundGrid != null)
+                {
+                    ((Button)playingSoundGrid.FindName("btnPlaySound")).Visibility = Visibility.Visible;
+                    ((Button)playingSoundGrid.FindName("btnStopSound")).Visibility = Visibility.Collapsed;
+                    playingSoundGrid = null;
+                }
             }
             catch (Exception ex)
             {
