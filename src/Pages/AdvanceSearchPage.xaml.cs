@@ -1595,6 +1595,8 @@ namespace QuranApp.Pages
 
                                     _searchedStr = searchedStr,
                                     _searchedType = searchedType,
+                                    _OccID = ssa.oldSrch._OccID,
+                                    _RasmWord = ssa.oldSrch._RasmWord,
                                     Ayah_Words_Values = ssa.newSrch.Ayah_Words_Values
                                 })
                                 .Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID)
@@ -1673,6 +1675,8 @@ namespace QuranApp.Pages
 
                                     _searchedStr = searchedStr,
                                     _searchedType = searchedType,
+                                    _OccID = ssa.oldSrch._OccID,
+                                    _RasmWord = ssa.oldSrch._RasmWord,
                                     Ayah_Words_Values = ssa.newSrch.Ayah_Words_Values
                                 })
                                 .Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID)
@@ -1712,6 +1716,8 @@ namespace QuranApp.Pages
                     {
                         search._searchedStr2 = strSearch;
                         search._searchedType2 = SearchType;
+                        // The rows kept from this.listSearch hold their runs cached: rebuild them.
+                        search._mustUpdate = true;
 
                         var test = search.GetSearchedColor;
                         DoEvents();
@@ -1722,20 +1728,24 @@ namespace QuranApp.Pages
                 lblTotalAyah.Content = listSearch.Count();
                 lblTotalOccurrenceWords.Content = (from r in listSearch select r.SearchOccurrenceWords).Sum();
 
+                // The rasm grid groups by written form first, as fillDataRasm does.
+                if (IsRasmGridActive)
+                    Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("_RasmWord"));
                 Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("Sura_ID"));
+                DataGrid grid = IsRasmGridActive ? dataGridRasm : dataGrid;
                 this.Dispatcher.Invoke(
                     new Action(() =>
                     {
                         try
                         {
-                            dataGrid.Items.Clear();
+                            grid.Items.Clear();
                         }
                         catch (Exception)
                         {
                         }
 
-                        dataGrid.ItemsSource = Sura_Group;
-                        dataGrid.UnselectAll();
+                        grid.ItemsSource = Sura_Group;
+                        grid.UnselectAll();
                     }));
 
                 CalcLettersDuplicatesSearch();
@@ -1891,9 +1901,10 @@ namespace QuranApp.Pages
                 string strToCopy = "";
 
                 List<Entities.SurahAyahTemp> list = new List<Entities.SurahAyahTemp>();
+                DataGrid grid = IsRasmGridActive ? dataGridRasm : dataGrid;
                 if (SelectedRows)
                 {
-                    list = dataGrid.SelectedItems.OfType<Entities.SurahAyahTemp>().ToList();
+                    list = grid.SelectedItems.OfType<Entities.SurahAyahTemp>().ToList();
                     if (list.Count == 0)
                     {
                         MessageBox.Show("نرجو المعدرة! يرجى إختيار آيات قبل النسخ!", "تنبية", MessageBoxButton.OK);
@@ -1902,7 +1913,7 @@ namespace QuranApp.Pages
                 }
                 else
                 {
-                    list = dataGrid.Items.OfType<Entities.SurahAyahTemp>().ToList();
+                    list = grid.Items.OfType<Entities.SurahAyahTemp>().ToList();
                 }
 
                 long Sura_ID = 0;

@@ -149,9 +149,10 @@ namespace QuranApp.Pages
             {
                 string CopyToClipboard = "";
                 List<SurahAyahTemp> objSurahAyah = new List<SurahAyahTemp>();
+                DataGrid grid = IsRasmGridActive ? dataGridRasm : dataGrid;
                 if (SelectedRows)
                 {
-                    objSurahAyah = dataGrid.SelectedItems.OfType<SurahAyahTemp>().ToList();
+                    objSurahAyah = grid.SelectedItems.OfType<SurahAyahTemp>().ToList();
                     if (objSurahAyah.Count == 0)
                     {
                         MessageBox.Show("نرجو المعدرة! يرجى إختيار آيات قبل النسخ!", "تنبية", MessageBoxButton.OK);
@@ -162,7 +163,7 @@ namespace QuranApp.Pages
                 {
                     // Items follows the grid's current view order. OfType drops anything that is
                     // not a SurahAyahTemp, such as a new-row placeholder.
-                    objSurahAyah = dataGrid.Items.OfType<SurahAyahTemp>().ToList();
+                    objSurahAyah = grid.Items.OfType<SurahAyahTemp>().ToList();
                 }
 
                 long CurrentSurah = 0;

@@ -82,11 +82,11 @@ namespace QuranApp.Pages
                             newsData = await Utilities.ApiService.GetNews();
                             lvNews.ItemsSource = newsData;
                             // Only a non-empty list updates setting 10. It stores the newest DATE
-                            // in the format "dd/MM/yyyy HH:mm:ss".
+                            // in the format "dd/MM/yyyy HH:mm:ss" of the invariant culture, as MainWindow reads it.
                             if (newsData.Count > 0)
                             {
                                 var date = newsData.Max(r => r.DATE);
-                                Settings.SetSetting(new TableSettings { ID = 10, Value = date.ToString("dd/MM/yyyy HH:mm:ss") });
+                                Settings.SetSetting(new TableSettings { ID = 10, Value = date.ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) });
                             }
                             webBrowser1.Source = new Uri("https://www.news-portal.example/");
 

@@ -411,9 +411,8 @@ namespace QuranApp.Pages
         #region Loader        
         private MainWindow getMainWindow()
         {
-            // The page must be hosted inside MainWindow. The cast throws if the nearest
-            // MetroWindow ancestor is another type.
-            MainWindow mainWindow = (MainWindow)GeneralFunctions.FindParent<MahApps.Metro.Controls.MetroWindow>(this);
+            // The program's main window, also when the page is shown in a window of its own.
+            MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
             return mainWindow;
         }
         private void showLoader()
@@ -538,13 +537,13 @@ namespace QuranApp.Pages
 
         private void btnFacebook_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow mainWindow = (MainWindow)GeneralFunctions.FindParent<MahApps.Metro.Controls.MetroWindow>(this);
+            MainWindow mainWindow = getMainWindow();
             // The shared text is the label plus everything accumulated in Mojam_Text.
             mainWindow.openSharePage("https://www.quran-portal.example/mojam/" + _searchedStr, this.lblSearchedText.Content + Environment.NewLine + Mojam_Text, (int)Settings.ShareTpyeFlag.FACEBOOK);
         }
         private void btTwitter_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow mainWindow = (MainWindow)GeneralFunctions.FindParent<MahApps.Metro.Controls.MetroWindow>(this);
+            MainWindow mainWindow = getMainWindow();
             mainWindow.openSharePage("https://www.quran-portal.example/mojam/" + _searchedStr, this.lblSearchedText.Content + Environment.NewLine + Mojam_Text, (int)Settings.ShareTpyeFlag.TWITTER);
         }
     }

@@ -96,6 +96,8 @@ namespace QuranApp.Pages
                                                PageNoDownload = newSearch.PageNoDownload,
                                                _searchedStr = searchedStr,
                                                _searchedType = searchedType,
+                                               _OccID = oldSearch._OccID,
+                                               _RasmWord = oldSearch._RasmWord,
                                                Ayah_Words_Values = newSearch.Ayah_Words_Values
                                            })
                        .Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID).ToList();
@@ -151,6 +153,8 @@ namespace QuranApp.Pages
                                                PageNoDownload = newSearch.PageNoDownload,
                                                _searchedStr = searchedStr,
                                                _searchedType = searchedType,
+                                               _OccID = oldSearch._OccID,
+                                               _RasmWord = oldSearch._RasmWord,
                                                Ayah_Words_Values = newSearch.Ayah_Words_Values
                                            })
                        .Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID).ToList();
@@ -205,10 +209,14 @@ namespace QuranApp.Pages
                 // Ayah count and occurrence count differ when one ayah holds the term more than
                 // once.
                 lblTotalOccurrenceWords.Content = tmp.Sum(r => r.SearchOccurrenceWords);
-                // Groups rows by Sura_ID, so results are shown per chapter.
+                // Groups rows by Sura_ID, so results are shown per chapter; the rasm grid groups
+                // them by written form first, as fillDataRasm does.
+                if (IsRasmGridActive)
+                    Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("_RasmWord"));
                 Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("Sura_ID"));
+                DataGrid grid = IsRasmGridActive ? dataGridRasm : dataGrid;
                 Dispatcher.Invoke(new Action(() =>
-                { try { dataGrid.Items.Clear(); }catch {}; dataGrid.ItemsSource = Sura_Group; dataGrid.UnselectAll(); }));
+                { try { grid.Items.Clear(); }catch {}; grid.ItemsSource = Sura_Group; grid.UnselectAll(); }));
                 
                 CalcLettersDuplicatesSearch();
             }

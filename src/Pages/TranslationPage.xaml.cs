@@ -618,7 +618,8 @@ namespace QuranApp.Pages
 
 		private MainWindow getMainWindow()
 		{
-			return (MainWindow)Utilities.GeneralFunctions.FindParent<MetroWindow>(this);
+			// The program's main window, also when the page is shown in a window of its own.
+			return (MainWindow)System.Windows.Application.Current.MainWindow;
 		}
 
 		private void showLoader()
@@ -653,7 +654,7 @@ namespace QuranApp.Pages
 
 		private void btnFacebook_Click(object sender, RoutedEventArgs e)
 		{
-			MainWindow mainWind = (MainWindow)Utilities.GeneralFunctions.FindParent<MetroWindow>(this);
+			MainWindow mainWind = getMainWindow();
 			// The share text is the verse heading and text followed by the displayed content.
 			// Facebook uses 1 and Twitter uses 2.
 			mainWind.openSharePage(getUrl(), txtOrginal.Text + Environment.NewLine + Translation_Text, 1);
@@ -661,7 +662,7 @@ namespace QuranApp.Pages
 
 		private void btTwitter_Click(object sender, RoutedEventArgs e)
 		{
-			MainWindow mainWind = (MainWindow)Utilities.GeneralFunctions.FindParent<MetroWindow>(this);
+			MainWindow mainWind = getMainWindow();
 			mainWind.openSharePage(getUrl(), txtOrginal.Text + Environment.NewLine + Translation_Text, 2);
 		}
 	}

@@ -33,7 +33,7 @@ namespace QuranApp.Pages
                 if (videosData.Count > 0)
                 {
                     var date = videosData.Max(r => r.DATE);
-                    Settings.SetSetting(new TableSettings { ID = 11, Value = date.ToString("dd/MM/yyyy HH:mm:ss") });
+                    Settings.SetSetting(new TableSettings { ID = 11, Value = date.ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) });
                 }
                 getMainWindow().HideVideosCount();
             }
