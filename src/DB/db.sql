@@ -1,7 +1,7 @@
 -- QuranApp: Quran data database (DB\db.db). Build: sqlite3 db.db < db.sql
 -- Sample content only: suras 1, 2 (verses 1-5), 112, 113 and 114 = Mushaf pages 1, 2 and 604; all 114 suras in Suras.
 -- Verse text (Hafs, Uthmani script) and sura names: npm package quran-json 3.1.2 (licence CC BY-SA 4.0).
--- Pages, juz, revelation order and place: npm package quran-meta 6.0.17. Roots and parts of speech: words.tsv of the project.
+-- Pages, juz, revelation order and place: npm package quran-meta 6.0.17. Roots and parts of speech of each word: assigned for this sample.
 -- Derived columns:
 --   Ayah_Text_2 / Word_Text_2 / ArabicWordNMAlif: only the letters U+0621-063A, U+0641-064A, U+0671-0673, U+0676 and spaces,
 --     with أ إ آ ٱ folded to ا (same split on ' ' as Ayah_Text). ArabicWordNM: the same without the folding.

@@ -5,22 +5,20 @@ namespace QuranApp.Utilities
 {
     /// <summary>
     /// Reads only the part of the source between start and end, for a verse inside a sura's
-    /// recitation file. At the end it starts the part again when loop is set; otherwise it ends
-    /// the stream and calls onEnd once with "stopped".
+    /// recitation file. At the end it ends the stream and calls onEnd once with "stopped"; loop is
+    /// not used (both callers pass false).
     /// </summary>
     public class StartEndLoopReader : WaveStream
     {
         private readonly WaveStream sourceStream;
         private readonly long startPosition;
         private readonly long endPosition;
-        private readonly bool loop;
         private readonly Func<string, int> onEnd;
         private bool isEnded;
 
         public StartEndLoopReader(WaveStream source, TimeSpan start, TimeSpan end, bool loop, Func<string, int> onEnd)
         {
             sourceStream = source;
-            this.loop = loop;
             this.onEnd = onEnd;
             startPosition = Math.Min(getBytePosition(start), source.Length);
             // An end past the file stops at the end of the file.
@@ -61,12 +59,6 @@ namespace QuranApp.Utilities
                 totalBytesRead += bytesRead;
                 if (bytesRead == 0)
                 {
-                    // An empty part has nothing to repeat, so it ends as if loop were off.
-                    if (loop && Length > 0)
-                    {
-                        sourceStream.Position = startPosition;
-                        continue;
-                    }
                     if (!isEnded)
                     {
                         isEnded = true;

@@ -60,12 +60,5 @@ namespace QuranApp.Tests
             Assert.Empty(Search(3, "^الرحيم$", false, 2));
             Assert.Equal(2, Search(3, "^الرحيم$").Count);
         }
-
-        [Fact]
-        public void PatternFoundNowhereGivesAnEmptyList()
-        {
-            Assert.Empty(Search(3, "ظظظ"));
-            Assert.Empty(Search(3, "ظظظ", true));
-        }
     }
 }

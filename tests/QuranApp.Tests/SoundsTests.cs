@@ -54,20 +54,5 @@ namespace QuranApp.Tests
                 Assert.Equal(1, ends);
             }
         }
-
-        [Fact]
-        public void LoopStartsThePartAgainWithoutEnding()
-        {
-            int ends = 0;
-            using (var part = new StartEndLoopReader(new WaveFileReader(wavPath), TimeSpan.FromMilliseconds(250), TimeSpan.FromMilliseconds(500), true, s => ++ends))
-            {
-                byte[] buffer = new byte[10000];
-
-                Assert.Equal(10000, part.Read(buffer, 0, buffer.Length));
-                byte[] slice = fileBytes.Skip(4000).Take(4000).ToArray();
-                Assert.Equal(slice.Concat(slice).Concat(slice.Take(2000)), buffer);
-                Assert.Equal(0, ends);
-            }
-        }
     }
 }
