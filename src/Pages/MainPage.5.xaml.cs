@@ -544,9 +544,6 @@ namespace QuranApp.Pages
         {
             try
             {
-                // While this is false, the selection changes caused by the refill do not trigger
-                // btnPageGo_Click. It is set back to true only after the fill completes.
-                _MustLoadData = false;
                 int _Sura_ID = int.Parse(cmSura.SelectedValue.ToString());
 
                 // Suras 1 and 2 force sort index 0; FillSort is read after it.
@@ -555,6 +552,9 @@ namespace QuranApp.Pages
                     cmbSort.SelectedIndex = 0;
                 }
                 Byte FillSort = byte.Parse(cmbSort.SelectedValue.ToString());
+                // While this is false, the selection changes caused by the refill do not trigger
+                // btnPageGo_Click. It is set back to true only after the fill completes.
+                _MustLoadData = false;
                 if (FillSort == 0)
                 {
 
