@@ -1730,7 +1730,9 @@ namespace QuranApp.Pages
 
                 // The rasm grid groups by written form first, as fillDataRasm does.
                 if (IsRasmGridActive)
+                {
                     Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("_RasmWord"));
+                }
                 Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("Sura_ID"));
                 DataGrid grid = IsRasmGridActive ? dataGridRasm : dataGrid;
                 this.Dispatcher.Invoke(

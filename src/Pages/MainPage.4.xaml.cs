@@ -407,7 +407,7 @@ namespace QuranApp.Pages
                 readers readerObj = new ReadersPage().GetReadersList().Where(r => r.ID == int.Parse(readersSettingObj.Value)).DefaultIfEmpty().FirstOrDefault();
                 // The chapter and verse numbers are each padded to three digits. Example: chapter
                 // 2, verse 5 gives "002005.mp3".
-                string newVoiceFile = new Uri(new Uri(System.Configuration.ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesAyatPath"], readerObj.ID)) + sura_Id.ToString("000") + ayah_Id.ToString("000") + ".mp3";
+                string newVoiceFile = ApiService.getUri(string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesAyatPath"], readerObj.ID)) + sura_Id.ToString("000") + ayah_Id.ToString("000") + ".mp3";
                 List<string> urlList = new List<string>();
                 urlList.Add(newVoiceFile);
 
@@ -439,7 +439,7 @@ namespace QuranApp.Pages
                 CloseWaveOut();
                 TableSettings readersSettingObj = Settings.getSettingByID((int)SettingsList.readerVoice);
                 readers readerObj = new ReadersPage().GetReadersList().Where(r => r.ID == int.Parse(readersSettingObj.Value)).DefaultIfEmpty().FirstOrDefault();
-                string pageFilePath = new Uri(new Uri(System.Configuration.ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesPagesPath"], readerObj.ID)) + PageNO.ToString() + ".wma";
+                string pageFilePath = ApiService.getUri(string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesPagesPath"], readerObj.ID)) + PageNO.ToString() + ".wma";
 
 
 

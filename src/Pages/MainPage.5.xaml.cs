@@ -54,7 +54,7 @@ namespace QuranApp.Pages
 
                 // Each reader's files sit under a folder named by the reader ID on the content
                 // server; App.config's "VoicesAyatPath" holds that folder's address format.
-                String URL = new Uri(new Uri(System.Configuration.ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesAyatPath"], readerObj.ID)).ToString();
+                String URL = ApiService.getUri(string.Format(System.Configuration.ConfigurationManager.AppSettings["VoicesAyatPath"], readerObj.ID)).ToString();
 
                 List<string> Paths = new List<string>();
 

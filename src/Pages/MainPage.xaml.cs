@@ -590,7 +590,6 @@ namespace QuranApp.Pages
             }
             return 1;
         }
-        private Grid playingSoundGrid;
         private void CloseWaveOut(string value="")
         {
             try
@@ -639,6 +638,7 @@ namespace QuranApp.Pages
         #region "Global"
         private bool isTryGetSwitchKeybooard = false;
         private int ayahIdReaded = 0;
+        private Grid playingSoundGrid;
         private int SuraIdReaded = 0;
         private List<string> GetUniqueWordsArabicWord = null;
         private List<string> GetUniqueWordsArabicWordNMAlif = null;

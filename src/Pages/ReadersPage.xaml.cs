@@ -216,7 +216,7 @@ namespace QuranApp.Pages
                 // holds the address format with the reader's ID.
                 foreach (readers reader in list)
                 {
-                    reader.Path = new Uri(new Uri(ConfigurationManager.AppSettings["ApiBaseUrl"]), string.Format(ConfigurationManager.AppSettings["ReadersPath"], reader.ID)).ToString();
+                    reader.Path = ApiService.getUri(string.Format(ConfigurationManager.AppSettings["ReadersPath"], reader.ID)).ToString();
                 }
             }
             catch (Exception ex)

@@ -212,7 +212,9 @@ namespace QuranApp.Pages
                 // Groups rows by Sura_ID, so results are shown per chapter; the rasm grid groups
                 // them by written form first, as fillDataRasm does.
                 if (IsRasmGridActive)
+                {
                     Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("_RasmWord"));
+                }
                 Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("Sura_ID"));
                 DataGrid grid = IsRasmGridActive ? dataGridRasm : dataGrid;
                 Dispatcher.Invoke(new Action(() =>

@@ -19,7 +19,10 @@ namespace QuranApp.Utilities
     {
         private static readonly HttpClient client = new HttpClient();
 
-        private static Uri getUri(string path)
+        /// <summary>
+        /// The address of path on the content server; the pages take the reciters' audio from it too.
+        /// </summary>
+        public static Uri getUri(string path)
         {
             // Read on each call, so the address can change while the program runs.
             return new Uri(new Uri(ConfigurationManager.AppSettings["ApiBaseUrl"]), path);
