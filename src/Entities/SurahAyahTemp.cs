@@ -572,17 +572,22 @@ namespace QuranApp.Entities
                                 FontSize = 18
                             });
 
-                        runList.Add(new Run(Ayah_Text.Substring(searchedIndexList2[i].index, searchedIndexList2[i].searchLength))
-                        {
-                            Foreground = new SolidColorBrush(Colors.DarkCyan),
-                            Style = searchedIndexList2[i].backgroundStyle,
-                            FontSize = 18
-                        });
+                        // A hit that overlaps the previous one starts after it, and none runs
+                        // past the verse.
+                        int hitStart = Math.Max(lastIndex, searchedIndexList2[i].index);
+                        int hitEnd = Math.Min(AyahLenght, searchedIndexList2[i].index + searchedIndexList2[i].searchLength);
+                        if (hitStart < hitEnd)
+                            runList.Add(new Run(Ayah_Text.Substring(hitStart, hitEnd - hitStart))
+                            {
+                                Foreground = new SolidColorBrush(Colors.DarkCyan),
+                                Style = searchedIndexList2[i].backgroundStyle,
+                                FontSize = 18
+                            });
 
                         // The next plain segment starts right after this hit.
-                        lastIndex = searchedIndexList2[i].index + searchedIndexList2[i].searchLength;
+                        lastIndex = Math.Max(lastIndex, hitEnd);
                         this._SearchOccurrenceWords++;
-                        if ((searchedIndexList2.Count - 1) == i && lastIndex < AyahLenght - 1)
+                        if ((searchedIndexList2.Count - 1) == i && lastIndex < AyahLenght)
                         {
                             runList.Add(new Run(Ayah_Text.Substring(lastIndex, AyahLenght - lastIndex))
                             {
@@ -747,22 +752,32 @@ namespace QuranApp.Entities
 
 
                     }
+                    else
+                    {
+                        // No match in this verse: it is shown as plain text.
+                        runList.Add(run);
+                    }
 
                 }
                 else
                 {
-                    // Only this fallback run carries the "Sura##Ayah" Tag.
+                    // Only a plain-verse run carries the "Sura##Ayah" Tag.
                     runList.Add(run);
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Settings.setLog("SurahAyahTemp.getPageData", ex, Settings.LogTypes.ERROR);
+                // A failed build shows the whole verse as plain text, not the runs added before
+                // the error.
+                runList.Clear();
+                runList.Add(new Run(this.Ayah_Text) { Tag = this.Sura_ID + "##" + this.Ayah_ID, FontSize = 18 });
             }
             finally
             {
-                // Runs in the finally block, so an exception still caches the runs added up to
-                // that point. Later calls return that list until _mustUpdate is set.
+                // Runs in the finally block, so the list is cached even after an error. Later
+                // calls return that list until _mustUpdate is set.
                 this.PageDataObject = runList;
             }
             return runList;

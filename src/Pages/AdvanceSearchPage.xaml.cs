@@ -465,7 +465,9 @@ namespace QuranApp.Pages
             {
                 try
                 {
-                    SearchThread.Abort();
+                    // Only this search's own thread: a newer search has replaced the field.
+                    if (SearchThread == Thread.CurrentThread)
+                        SearchThread.Abort();
                 }
                 catch (Exception)
                 {
@@ -833,11 +835,11 @@ namespace QuranApp.Pages
                         // Lists, for each distinct written form found in the results, the
                         // ArabicWord of the first Rasm row with that form, separated by " ، ". The
                         // count in the message is the number of distinct forms, not of
-                        // occurrences.
+                        // occurrences. A form no Rasm row shares stands for itself.
                         string totalRasm = "";
                         for (int i = 0; i < listRasmNMQuran.Count; i++)
                         {
-                            totalRasm += listRasm.Where(r => r.ArabicWordNMQuran == listRasmNMQuran[i]).FirstOrDefault().ArabicWord;
+                            totalRasm += listRasm.Where(r => r.ArabicWordNMQuran == listRasmNMQuran[i]).Select(r => r.ArabicWord).FirstOrDefault() ?? listRasmNMQuran[i];
                             if (i != listRasmNMQuran.Count - 1)
                             {
                                 totalRasm += " ، ";
@@ -1390,10 +1392,10 @@ namespace QuranApp.Pages
                     List<LettersWeight> ListLettersWeight =
                         LettersWeight.getLettersWeight(objLetterWeights_Values);
 
-                    // Under type 2 the letters come from the Word_Text values joined with no
-                    // separator, filtered to Arabic characters. The letter count is the length of
-                    // that text with spaces removed.
-                    string joinedText = GeneralFunctions.getArabicCharsOnly(String.Join("", (from r in ListWordsCol select r.Word_Text).ToArray()).Replace("آ", "آ"));
+                    // Under type 2 the letters come from the Word_Text values joined by spaces,
+                    // filtered to Arabic characters. The letter count is the length of that text
+                    // with spaces removed.
+                    string joinedText = GeneralFunctions.getArabicCharsOnly(String.Join(" ", (from r in ListWordsCol select r.Word_Text).ToArray()).Replace("آ", "آ"));
 
                     string selectedText = joinedText.Replace(" ", "");
 

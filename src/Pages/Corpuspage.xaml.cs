@@ -1,4 +1,5 @@
 using QuranApp.sqliteModal;
+using QuranApp.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -123,6 +124,7 @@ namespace QuranApp.Pages
                                             .ThenBy(r => r.Word_ID)
                                             .ThenBy(r => r.Sub_Word_ID)
                                             .ToList();
+                db.Dispose();
                 // Holds one word's parts for the large bold line. WordSubsInlines holds that
                 // word's per-part breakdown.
                 List<Run> WordInlines = new List<Run>();
@@ -237,6 +239,8 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
+                Settings.setLog("CorpusPage FillData", ex, Settings.LogTypes.ERROR);
+                MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
             }
 
         }

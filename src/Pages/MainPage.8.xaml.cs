@@ -377,7 +377,7 @@ namespace QuranApp.Pages
 
                     List<LettersWeight> lstLettersWeight = LettersWeight.getLettersWeight(objLetterWeights_Values);
 
-                    string selectedWordsStr = String.Join("", allWordsList.Select(r => r.Word_Text).ToArray()).Replace("آ", "آ").getArabicCharsOnly();
+                    string selectedWordsStr = String.Join(" ", allWordsList.Select(r => r.Word_Text).ToArray()).Replace("آ", "آ").getArabicCharsOnly();
                     string selectedText = selectedWordsStr;
 
                     // Spaces are removed, so they are neither weighed nor counted as letters.

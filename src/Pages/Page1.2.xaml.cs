@@ -80,11 +80,9 @@ namespace QuranApp.Pages
                 controller.SetIndeterminate();
                 try
                 {
-                    // The lambda does not await fillData, so this task completes when fillData
-                    // reaches its first await. The dialog can close before the grid is filled, and
-                    // fillData's own failures never reach this catch. ConfigureAwait(false) lets
-                    // CloseAsync continue off the UI thread.
-                    await Task.Run((Action) (() => { fillData(); })).ConfigureAwait(false);
+                    // The dialog closes once fillData has filled the grid. ConfigureAwait(false)
+                    // lets CloseAsync continue off the UI thread.
+                    await Task.Run(() => fillData()).ConfigureAwait(false);
                     await controller.CloseAsync();
                 }
                 catch (Exception)
@@ -286,7 +284,7 @@ namespace QuranApp.Pages
                 controller.SetIndeterminate();
                 try
                 {
-                    await Task.Run(() => { fillData(); });
+                    await Task.Run(() => fillData());
                     await controller.CloseAsync();
                 }
                 catch (Exception)
@@ -330,7 +328,7 @@ namespace QuranApp.Pages
                 controller.SetIndeterminate();
                 try
                 {
-                    await Task.Run(() => { fillData(); });
+                    await Task.Run(() => fillData());
                     await controller.CloseAsync();
                 }
                 catch (Exception ex)
@@ -374,7 +372,7 @@ namespace QuranApp.Pages
                 controller.SetIndeterminate();
                 try
                 {
-                    await Task.Run(() => { fillDataRoot(); });
+                    await Task.Run(() => fillDataRoot());
                     await controller.CloseAsync();
                 }
                 catch (Exception ex)
@@ -631,6 +629,12 @@ namespace QuranApp.Pages
                 {
                     waveOutEventObj.Dispose();
                     waveOutEventObj = null;
+                }
+
+                if (audioFileReader != null)
+                {
+                    audioFileReader.Dispose();
+                    audioFileReader = null;
                 }
 
                 // ContainerFromItem returns null for rows that have not been generated, and those

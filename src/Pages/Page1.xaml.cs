@@ -125,10 +125,10 @@ namespace QuranApp.Pages
                { dataGridRasm.ItemsSource = Sura_Group;  });
 
                 // Maps each spelling found in the verses back to its written form, taking the
-                // first listRasm row that shares it.
+                // first listRasm row that shares it; a spelling no row shares stands for itself.
                 var listRSm = String.Join(" ، ",
                     from r in listRasmNMQuran
-                    select listRasm.Where(rr => rr.ArabicWordNMQuran == r).FirstOrDefault().ArabicWord
+                    select listRasm.Where(rr => rr.ArabicWordNMQuran == r).Select(rr => rr.ArabicWord).FirstOrDefault() ?? r
                     );
 
                 // listRasm[0] throws when no rows exist for OccID; the catch then logs it, hides

@@ -91,13 +91,14 @@ namespace QuranApp.Pages
 
                 //get data
                 List<MojamApi> mojamApi = mojamApiData.mojamApi;
-                // Only the two lists are replaced on each load. Mojam_Text and txtMojam's inlines
-                // are appended to, not cleared here.
+                // Each load replaces the entries and the shared text of the previous root.
                 Mojam_Text_Header = new List<string>();
                 Mojam_Text_Body = new List<string>();
+                Mojam_Text = "";
 
                 this.Dispatcher.Invoke(() =>
                 {
+                    txtMojam.Inlines.Clear();
                     letterWeightPnl.Visibility = Visibility.Hidden;
                     gridMojam.Visibility = Visibility.Visible;
                     stackMojamSearch.Visibility = Visibility.Visible;
@@ -497,6 +498,7 @@ namespace QuranApp.Pages
                   .DefaultIfEmpty()
                   .FirstOrDefault();
                 _searchedStr = search_Mojam.Root;
+                MojamCurrentRootID = (int)search_Mojam.ID;
                 fillDataRootMojam();
             }
             catch (Exception ee)
@@ -517,6 +519,7 @@ namespace QuranApp.Pages
                   .DefaultIfEmpty()
                   .FirstOrDefault();
                 _searchedStr = search_Mojam.Root;
+                MojamCurrentRootID = (int)search_Mojam.ID;
                 fillDataRootMojam();
             }
             catch (Exception ee)

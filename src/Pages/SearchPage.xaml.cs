@@ -31,8 +31,7 @@ namespace QuranApp.Pages
                 // 0 means no filter was applied. The value is copied onto every record with the
                 // search string.
                 int SearchType = 0;
-                // Any failure while filtering is swallowed here. tmpOrginial keeps whatever it
-                // last held and the grid is still refreshed.
+                // A failure while filtering is logged and shown, and the grid keeps its rows.
                 try
                 {
                     var searchType = (ComboBoxItem)cmbSearchSearch.SelectedItem;
@@ -172,8 +171,10 @@ namespace QuranApp.Pages
                         }
                     }
                 }
-                catch (Exception)    {
-
+                catch (Exception ex)    {
+                    Settings.setLog("MainPage btnSearchSearch_Click", ex, Settings.LogTypes.ERROR);
+                    MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
+                    return;
                 }
            
                 // Sorting again here covers the path where no filter ran and tmpOrginial is still

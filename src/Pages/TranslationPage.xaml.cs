@@ -386,12 +386,15 @@ namespace QuranApp.Pages
 					List<int> toIndexList = new List<int>();
 					string Text_Copy = Translation_Text_Body[countBody];
 					string mojamSearchedStr = "";
+					// A left-to-right translation has no Arabic marks to step over.
+					bool isLTR = false;
 
 					// Invoke waits for the delegate, so mojamSearchedStr is read on the UI thread
 					// before the length check below.
 					this.Dispatcher.Invoke(async () =>
 					{
 						mojamSearchedStr = txtSearch.Text.Trim();
+						isLTR = txtTranslation.FlowDirection == FlowDirection.LeftToRight;
 					}, System.Windows.Threading.DispatcherPriority.Background);
 
 					if (mojamSearchedStr.Length > 0)
@@ -415,10 +418,11 @@ namespace QuranApp.Pages
 										{
 											// Once the last search character matches, one
 											// following character that isArabicCharsOnly rejects
-											// is pulled into the highlight.
+											// is pulled into the highlight (right-to-left text
+											// only).
 											if (innerMojamCurrI + 1 < Text_Copy.Length)
 											{
-												if (!GeneralFunctions.isArabicCharsOnly(Text_Copy[innerMojamCurrI + 1].ToString()))
+												if (!isLTR && !GeneralFunctions.isArabicCharsOnly(Text_Copy[innerMojamCurrI + 1].ToString()))
 													innerMojamCurrI++;
 											}
 											innerLastMojamLetterI = innerMojamCurrI;
@@ -431,11 +435,12 @@ namespace QuranApp.Pages
 									}
 									else
 									{
-										// A text character that isArabicCharsOnly rejects is
-										// stepped over: i0 is held back, so the same search
-										// character is tried again against the next text
-										// character. Any other mismatch ends this attempt.
-										if (!GeneralFunctions.isArabicCharsOnly(Text_Copy[innerMojamCurrI].ToString())) i0--;
+										// In right-to-left text, a character that
+										// isArabicCharsOnly rejects is stepped over: i0 is held
+										// back, so the same search character is tried again
+										// against the next text character. Any other mismatch
+										// ends this attempt.
+										if (!isLTR && !GeneralFunctions.isArabicCharsOnly(Text_Copy[innerMojamCurrI].ToString())) i0--;
 										else
 										{
 											isMojamParaSearchIni = false;
@@ -477,12 +482,12 @@ namespace QuranApp.Pages
 							{
 								txtTranslation.Inlines.Add(new Run(Text_Copy.Substring(lastIndexSubsring, fromIndexList[li] - lastIndexSubsring)));
 							}, System.Windows.Threading.DispatcherPriority.Background);
-							if (li == 0)
+							if (li == 0 && selectedFirstSearchRun == null)
 							{
 								this.Dispatcher.Invoke(async () =>
 								{
-									// The first highlight is kept so it can be scrolled into view
-									// once all runs are added.
+									// The first highlight of all sections is kept so it can
+									// be scrolled into view once all runs are added.
 									selectedFirstSearchRun = new Run(Text_Copy.Substring(fromIndexList[li], toIndexList[li] - fromIndexList[li] + 1)) { Background = brushBackground };
 									txtTranslation.Inlines.Add(selectedFirstSearchRun);
 								}, System.Windows.Threading.DispatcherPriority.Background);
@@ -569,11 +574,18 @@ namespace QuranApp.Pages
 				showLoader();
 
 				// 2 asks the service for the previous verse.
-				if (searchType == 1) await fillTranslation(2);
-				else if (searchType == 2) await fillIrab(2);
-				else if (searchType == 3) await fillMajaz(2);
+				int status = 0;
+				if (searchType == 1) status = await fillTranslation(2);
+				else if (searchType == 2) status = await fillIrab(2);
+				else if (searchType == 3) status = await fillMajaz(2);
+				if (status < 0)
+					MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما، يرجى التأكد من الإتصال بالإنترنت والمحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
 			}
-			catch (Exception ex) { }
+			catch (Exception ex)
+			{
+				Settings.setLog("TranslationPage btnPagePrev_Click", ex, Settings.LogTypes.ERROR);
+				MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
+			}
 			finally
 			{
 				hideLoader();
@@ -587,11 +599,18 @@ namespace QuranApp.Pages
 				showLoader();
 
 				// 1 asks the service for the next verse.
-				if (searchType == 1) await fillTranslation(1);
-				else if (searchType == 2) await fillIrab(1);
-				else if (searchType == 3) await fillMajaz(1);
+				int status = 0;
+				if (searchType == 1) status = await fillTranslation(1);
+				else if (searchType == 2) status = await fillIrab(1);
+				else if (searchType == 3) status = await fillMajaz(1);
+				if (status < 0)
+					MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما، يرجى التأكد من الإتصال بالإنترنت والمحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
 			}
-			catch (Exception ex) { }
+			catch (Exception ex)
+			{
+				Settings.setLog("TranslationPage btnPageNext_Click", ex, Settings.LogTypes.ERROR);
+				MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
+			}
 			finally
 			{
 				hideLoader();
