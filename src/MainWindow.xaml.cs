@@ -325,8 +325,7 @@ namespace QuranApp
             }
         }
         /// <summary>
-        /// Tabs whose header starts with "sizes" cancel their own closing. The page cleanup below
-        /// still runs for them.
+        /// Tabs whose header starts with "sizes" cancel their own closing and keep their page.
         /// </summary>
         private void MetroTabControl_TabItemClosingEvent(object sender, BaseMetroTabControl.TabItemClosingEventArgs e)
         {
@@ -335,6 +334,7 @@ namespace QuranApp
                 if (((MetroTabItem)e.ClosingTabItem).Header.ToString().StartsWith("sizes"))
                 {
                     e.Cancel = true;
+                    return;
                 }
 
                 try

@@ -64,8 +64,7 @@ namespace QuranApp
                         package.Load(stream);
                     }
                     // When isHDR is true, row 1 is a header and data starts at row 2. A sheet with
-                    // no cells has a null Dimension, and the outer catch then ends the run with
-                    // nothing logged.
+                    // no cells has a null Dimension, and the outer catch then logs it and ends the run.
                     var worksheet = package.Workbook.Worksheets[4];
                     // rows
                     for (int item = (isHDR ? 2 : 1); item <= worksheet.Dimension.End.Row; item++)
@@ -110,7 +109,7 @@ namespace QuranApp
             }
             catch (Exception err)
             {
-
+                QuranApp.Utilities.Settings.setLog("Window1 runUpdateWords", err, QuranApp.Utilities.Settings.LogTypes.ERROR);
             }
 
         }
@@ -169,7 +168,7 @@ namespace QuranApp
             }
             catch (Exception err)
             {
-
+                QuranApp.Utilities.Settings.setLog("Window1 runUpdateWordsAdnan", err, QuranApp.Utilities.Settings.LogTypes.ERROR);
             }
 
         }
@@ -226,7 +225,7 @@ namespace QuranApp
             }
             catch (Exception err)
             {
-
+                QuranApp.Utilities.Settings.setLog("Window1 runInsertSimilars", err, QuranApp.Utilities.Settings.LogTypes.ERROR);
             }
 
         }
@@ -297,7 +296,7 @@ namespace QuranApp
             }
             catch (Exception err)
             {
-
+                QuranApp.Utilities.Settings.setLog("Window1 runUpdateCorpes", err, QuranApp.Utilities.Settings.LogTypes.ERROR);
             }
 
         }

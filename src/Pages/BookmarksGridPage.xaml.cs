@@ -103,7 +103,7 @@ namespace QuranApp.Pages
                 var row = GeneralFunctions.FindParent<DataGridRow>((Button)sender);
                 TextBlock modeTextBlock = TreeHelper.FindChild<TextBlock>(row, "txtBookMarksId");
                 int BookMarksId = int.Parse(modeTextBlock.Text);
-                MainWindow mainWindow = new MainWindow();
+                MainWindow mainWindow = null;
                 foreach (Window window in Application.Current.Windows)
                 {
                     if (window is MainWindow)
@@ -169,6 +169,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
+                Settings.setLog("BookmarksGridPage btnDeleteBookMark_Click", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -184,7 +185,7 @@ namespace QuranApp.Pages
                 BookMarks bookObj = dbUser.BookMarks.Where(r => r.ID == BookMarksId).FirstOrDefault();
                 Ayah ayahObj = db.Ayahs.Where(r => r.Ayah_ID == bookObj.Ayah_ID && r.Sura_ID == bookObj.Sura_ID).FirstOrDefault();
 
-                MainWindow mainWindow = new MainWindow();
+                MainWindow mainWindow = null;
                 foreach (Window window in Application.Current.Windows)
                 {
                     if (window is MainWindow)

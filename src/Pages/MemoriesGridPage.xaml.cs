@@ -94,8 +94,8 @@ namespace QuranApp.Pages
                 TextBlock txtMemoryId = TreeHelper.FindChild<TextBlock>(row, "txtMemoryId");
                 int lMemoryId = int.Parse(txtMemoryId.Text);
 
-                // The first open MainWindow is used. A new, unshown one is only a fallback.
-                var win = new MainWindow();
+                // The first open MainWindow is used.
+                MainWindow win = null;
                 foreach (Window item in Application.Current.Windows)
                 {
 
@@ -197,7 +197,7 @@ namespace QuranApp.Pages
                 int MemoryId = int.Parse(txtMemoryId.Text);
                 var memObj = dbUser.Memories.Where(r => r.ID == MemoryId).FirstOrDefault();
                 var ayahObj = db.Ayahs.Where(r => r.Ayah_ID == memObj.Ayah_ID && r.Sura_ID == memObj.Sura_ID).FirstOrDefault();
-                var win = new MainWindow();
+                MainWindow win = null;
                 foreach (Window item in Application.Current.Windows)
                 {
 

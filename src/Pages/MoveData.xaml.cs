@@ -48,8 +48,7 @@ namespace QuranApp.Pages
                 string pathToFile = @"C:\Users\appuser\Desktop\New folder (9)\1.xlsx";
 
                 // The path is fixed. A missing file or a sheet with no cells (Dimension is null)
-                // throws here or in the loop header, and the outer catch ends the run without
-                // logging.
+                // throws here or in the loop header, and the outer catch logs it and ends the run.
                 using (var package = new ExcelPackage())
                 {
                     using (var stream = System.IO.File.OpenRead(pathToFile))
@@ -102,6 +101,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
+                Settings.setLog("MoveData runUpdateWords", ex, Settings.LogTypes.ERROR);
             }
         }
         private void runUpdateCorpes()
@@ -159,6 +159,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
+                Settings.setLog("MoveData runUpdateCorpes", ex, Settings.LogTypes.ERROR);
             }
         }
     }

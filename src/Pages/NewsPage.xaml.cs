@@ -36,9 +36,16 @@ namespace QuranApp.Pages
             try
             {
                 // Setting Silent on the underlying ActiveX browser stops it from showing
-                // script-error dialogs.
-                object comObject = webBrowser1.GetType().InvokeMember("ActiveXInstance", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, webBrowser1, new object[] { });
-                ((dynamic)comObject).Silent = true;
+                // script-error dialogs. A failure here must not keep the news from loading.
+                try
+                {
+                    object comObject = webBrowser1.GetType().InvokeMember("ActiveXInstance", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, webBrowser1, new object[] { });
+                    ((dynamic)comObject).Silent = true;
+                }
+                catch (Exception ex)
+                {
+                    Settings.setLog("NewsPage Page_Loaded Silent", ex, Settings.LogTypes.ERROR);
+                }
                 workerOnLoad.DoWork += new DoWorkEventHandler(workerOnLoad_DoWork);
                 workerOnLoad.RunWorkerCompleted += new RunWorkerCompletedEventHandler(workerOnLoad_RunWorkerCompleted);
                 workerOnLoad.ProgressChanged += new ProgressChangedEventHandler(workerOnLoad_ProgressChanged);
@@ -48,6 +55,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
+                Settings.setLog("NewsPage Page_Loaded", ex, Settings.LogTypes.ERROR);
             }
             // This runs as soon as the worker has started, not when loading has finished.
             await getMainWindow().showLoader(false);
@@ -55,9 +63,9 @@ namespace QuranApp.Pages
         public void ClearPage()
         {
             webBrowser1.Navigate("about:blank");
-            // _firstOpen stays false afterwards, so loading the page again does not fetch the news
-            // a second time.
+            // The list is emptied, so loading the page again fetches the news again.
             lvNews.ItemsSource = null;
+            _firstOpen = true;
 
         }
         void workerOnLoad_DoWork(object sender, DoWorkEventArgs e)
@@ -91,12 +99,10 @@ namespace QuranApp.Pages
                             webBrowser1.Source = new Uri("https://www.news-portal.example/");
 
                             getMainWindow().HideNewsCount();
-                            while (true)
-                            {
-                                if (webBrowser1.IsLoaded)
-                                    break;
-                            }
-                            webLoaderGrid.Visibility = Visibility.Visible;
+                            // The browser is unloaded when the user has left the page; waiting
+                            // for it here on the UI thread would never end.
+                            if (webBrowser1.IsLoaded)
+                                webLoaderGrid.Visibility = Visibility.Visible;
                             await getMainWindow().showLoader(false);
                         }
                         catch

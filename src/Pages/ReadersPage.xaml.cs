@@ -405,6 +405,7 @@ namespace QuranApp.Pages
                 this.ProgressBarObj = null;
                 this.btCancelDownloadObj = null;
                 this.btnDownloadObj = null;
+                MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما أثناء تنزيل ملفات الصوت، يرجى المحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
             }
         }
 
@@ -484,6 +485,9 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
+                // Rethrown so the caller releases the one-download guard; no completion follows.
+                Settings.setLog("ReadersPage downloadFile", ex, Settings.LogTypes.ERROR);
+                throw;
             }
         }
 

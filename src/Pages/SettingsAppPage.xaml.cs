@@ -108,9 +108,9 @@ namespace QuranApp.Pages
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Settings.setLog("SettingsAppPage btnSave_Click", ex, Settings.LogTypes.ERROR);
             }
             finally
             {
@@ -172,9 +172,9 @@ namespace QuranApp.Pages
                     rbtnCheckYes.IsChecked = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Settings.setLog("SettingsAppPage fillData", ex, Settings.LogTypes.ERROR);
             }
         }
 

@@ -48,6 +48,7 @@ namespace QuranApp.Pages
         {
             webBrowser1.Navigate("about:blank");
             lvVideos.ItemsSource = null;
+            videosData = null;
         }
 
         private void lvVideos_SelectionChanged(object sender, SelectionChangedEventArgs e)

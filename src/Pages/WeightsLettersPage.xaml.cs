@@ -65,7 +65,7 @@ namespace QuranApp.Pages
                 } 
 
             }
-            catch (Exception se) { }
+            catch (Exception se) { Settings.setLog("WeightsLettersPage Grid_Loaded", se, Settings.LogTypes.ERROR); }
         }
 
         Regex regex = new Regex("[^0-9]+");
@@ -176,8 +176,8 @@ namespace QuranApp.Pages
                     updateLetters();
 
                     // This cast chain expects a "mainTabs" control holding "mainTabItem" whose
-                    // Frame hosts the page. If any step fails, the outer catch swallows it after
-                    // the success message has already been shown.
+                    // Frame hosts the page. If any step fails, the outer catch logs it and shows the
+                    // save error after the success message has already been shown.
                     MainPage mainPage = ((Frame)((MetroTabItem)((MetroAnimatedTabControl)GeneralFunctions.FindParent<MetroWindow>(this)
                          .FindName("mainTabs")).FindName("mainTabItem")).Content).Content as MainPage;
                     if(mainPage != null)
@@ -191,7 +191,11 @@ namespace QuranApp.Pages
                     System.Windows.MessageBox.Show("حصل خطأ أثناء الحفظ، يرجى المحاولة مرة اخرى", "خطأ!", System.Windows.MessageBoxButton.OK);
                 }
             }
-            catch (Exception se) {  }
+            catch (Exception se)
+            {
+                Settings.setLog("WeightsLettersPage btnSave_Click", se, Settings.LogTypes.ERROR);
+                System.Windows.MessageBox.Show("حصل خطأ أثناء الحفظ، يرجى المحاولة مرة اخرى", "خطأ!", System.Windows.MessageBoxButton.OK);
+            }
             finally
             {
                 // This also runs on the early return after a failed check, so the loader never
@@ -312,6 +316,8 @@ namespace QuranApp.Pages
                 if (result == System.Windows.MessageBoxResult.Yes)
                 {
                     int res = Settings.DeleteLetterWeights(Name_ID);
+                    if (res != 1)
+                        System.Windows.MessageBox.Show("حصل خطأ أثناء الحذف، يرجى المحاولة مرة اخرى", "خطأ!", System.Windows.MessageBoxButton.OK);
                     updateLetters();
                 }
                 
