@@ -93,7 +93,7 @@ namespace QuranApp.Pages
                     Dispatcher.Invoke(() =>
                     {
                         dataGrid.ItemsSource = Sura_Group;
-                        UriBrushBorder.Visibility = Visibility.Visible;
+                        UriBrushBorder.Visibility = Visibility.Hidden;
                         UriBrushBorder.Refresh();
                     });
 

@@ -43,10 +43,9 @@ namespace QuranApp.Pages
                     SystemFontSize = new Settings().SystemFontSize;
 
                 var font = new FontFamily(new Uri("pack://application:,,,/"), SystemFont);
-                // SystemFont now holds a pack URI string built from the stored setting, not from
-                // the argument. It is used only for the item properties below, while the visible
-                // text blocks get the FontFamily built above.
-                SystemFont = "pack://application:,,," + new Settings().SystemFont;
+                // SystemFont now holds the same font as a pack URI string, for the item properties
+                // below, while the visible text blocks get the FontFamily built above.
+                SystemFont = "pack://application:,,," + SystemFont;
                 var source= dataGrid.ItemsSource;
 
 

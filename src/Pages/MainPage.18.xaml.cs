@@ -77,10 +77,10 @@ namespace QuranApp.Pages
                     try
                     {
                         // In download order, the next chapter is the one whose Sura_Order_Download
-                        // is one higher, and it is capped at chapter 114. If this lookup fails,
-                        // the ID + 1 value from above is kept.
+                        // is one higher; past the last one it is capped at chapter 114. If this
+                        // lookup fails, the ID + 1 value from above is kept.
                         long nextSuraSeletedDownload = db.Suras.Where(r => r.Sura_ID == SuraSeleted).DefaultIfEmpty().FirstOrDefault().Sura_Order_Download + 1;
-                        if (nextSuraSeletedDownload < 114)
+                        if (nextSuraSeletedDownload <= 114)
                         {
                             nextSuraSeleted = db.Suras.Where(r => r.Sura_Order_Download == nextSuraSeletedDownload).DefaultIfEmpty().FirstOrDefault().Sura_ID;
                         }

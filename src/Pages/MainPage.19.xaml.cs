@@ -29,9 +29,8 @@ namespace QuranApp.Pages
             try
             {
                 string searchStr = this.txtSearch.Text.Trim();
-                SearchPage searchPage = new SearchPage();
-                searchPage.searchedStr = searchStr.Trim();
-                searchPage.searchedType = 5;
+                this.searchedStr = searchStr.Trim();
+                this.searchedType = 5;
                 int canSearch = this.previewData(-1);
                 if (canSearch == 0)
                 {
@@ -47,8 +46,8 @@ namespace QuranApp.Pages
         }
 
         /// <summary>
-        /// Unlike the text search, the root search stores its string and type 6 on this page's own
-        /// fields rather than on a new SearchPage.
+        /// Like the text search, the root search stores its string and type (here 6) on this page's
+        /// own fields before previewData runs.
         /// </summary>
         private async void btnSearchRoot_Click(object sender, RoutedEventArgs e)
         {
@@ -120,16 +119,16 @@ namespace QuranApp.Pages
                 // strings.
                 this.cmbAyah.SelectedValue = selectedAyah.ToString();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Settings.setLog("MainPage cmSurahSelectAyahs", ex, Settings.LogTypes.ERROR);
             }
         }
 
         /// <summary>
         /// Each dictionary adds a menu item tagged with its ID and a search entry tagged "Mojam"
         /// plus the ID, so ID 3 becomes "Mojam3". Nothing is cleared first, so each call appends
-        /// another set. Being async void, callers cannot await it, and failures are swallowed here.
+        /// another set. Being async void, callers cannot await it, and failures are logged here.
         /// </summary>
         private async void fillMojams()
         {
@@ -150,9 +149,9 @@ namespace QuranApp.Pages
                     });
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                Settings.setLog("MainPage fillMojams", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -173,9 +172,9 @@ namespace QuranApp.Pages
                     this.mnuePageSearhIrab.Items.Add(mnueItem);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                Settings.setLog("MainPage fillIrabs", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -196,9 +195,9 @@ namespace QuranApp.Pages
                     this.mnuePageSearhMajaz.Items.Add(mnueItem);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                Settings.setLog("MainPage fillMagazs", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -259,7 +258,8 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-
+                Settings.setLog("MainPage btnSearchCorpusTabdul_ClickAsync", ex, Settings.LogTypes.ERROR);
+                MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", MessageBoxButton.OK);
             }
             finally
             {

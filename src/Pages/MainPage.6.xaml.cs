@@ -427,6 +427,7 @@ namespace QuranApp.Pages
                 try
                 {
 
+                    dbUser?.Dispose();
                     dbUser = new sqliteDBModel("DataDirectoryUser");
                     // Setting 12 holds the ID of the chosen weight set; if no row has that ID, set
                     // 1 is loaded instead.
@@ -687,11 +688,11 @@ namespace QuranApp.Pages
         }
 
         /// <summary>
-        /// Both toggle states show the panel and recompute the counts.
+        /// Turning the toggle on shows the panel and off hides it; both recompute the counts.
         /// </summary>
         private void switchLetterWeightPage_Unchecked(object sender, RoutedEventArgs e)
         {
-            letterWeightPnl.Visibility = Visibility.Visible;
+            letterWeightPnl.Visibility = Visibility.Collapsed;
             CalcLettersDuplicates();
         }
 

@@ -117,6 +117,8 @@ namespace QuranApp.Pages
 						}
 					}
 					pSelection.Inlines.Add(new Run(selectionStr.Substring(curPos, selectionStr.Length - curPos - 1)));
+					txtSelectedAyah.Document.Blocks.Clear();
+					txtSelectedAyah.Document.Blocks.Add(pSelection);
 					#endregion
 				}
 				else if (_searchedType == 2)
@@ -174,6 +176,8 @@ namespace QuranApp.Pages
 							}
 						}
 					}
+					txtSelectedAyah.Document.Blocks.Clear();
+					txtSelectedAyah.Document.Blocks.Add(pSelection);
 					#endregion
 				}
 			}

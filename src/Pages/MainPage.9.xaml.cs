@@ -147,10 +147,10 @@ namespace QuranApp.Pages
         {
             try
             {
-                // With no results, both grids are collapsed.
+                // With no results, both grids are collapsed and the no-data label is shown.
                 if (CountTotalSearch <= 0)
                 {
-                    lblNoDataFound.Visibility = Visibility.Collapsed;
+                    lblNoDataFound.Visibility = Visibility.Visible;
                     dataGrid.Visibility = Visibility.Collapsed;
                     dataGridRasm.Visibility = Visibility.Collapsed;
                     enableGridActive(true);
