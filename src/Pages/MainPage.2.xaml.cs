@@ -243,9 +243,10 @@ namespace QuranApp.Pages
 
                 }
 
-                // Nothing before the end caret in its run sets the end word to -1. The From-To
-                // range in the caller then matches no word in the same ayah.
-                if (textEnd.Trim().Length == 0)
+                // An end caret at the very start of its run sets the end word to -1, so the From-To
+                // range in the caller matches no word in that ayah. An end caret on the paragraph
+                // keeps 9999.
+                if (runEnd != null && textEnd.Trim().Length == 0)
                 {
                     Word_ID_To = -1;
                 }
@@ -361,10 +362,11 @@ namespace QuranApp.Pages
                 int ayah_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
                 string word_text_tashkel = run.Text;
 
-                // If no row matches that word in that ayah, objAyahWord is null. Reading Word_Root
-                // then throws into the empty catch, so no search runs.
+                // If no row matches that word in that ayah, objAyahWord is null and the not-found
+                // message shows.
                 var objAyahWord = db.Ayah_Words.Where(r => r.Sura_ID == sura_Id && r.Ayah_ID == ayah_Id && r.Word_Text == word_text).DefaultIfEmpty().FirstOrDefault();
-                OpenPageSearhRoots(objAyahWord.Word_Root);
+                if (objAyahWord == null) openNoFoundDataMsg();
+                else OpenPageSearhRoots(objAyahWord.Word_Root);
             }
             catch (Exception)
             {
@@ -428,7 +430,8 @@ namespace QuranApp.Pages
 
                 // -1 goes to SearchPage as Mojam_ID unchanged. The menu item's header becomes both
                 // the Mojam_Name and the tab header.
-                OpenPageSearhMojamAllNewTab(objAyahWord.Word_Root, -1, objItem.Header.ToString());
+                if (objAyahWord == null) openNoFoundDataMsg();
+                else OpenPageSearhMojamAllNewTab(objAyahWord.Word_Root, -1, objItem.Header.ToString());
             }
             catch (Exception)
             {
@@ -461,7 +464,8 @@ namespace QuranApp.Pages
                 var objAyahWord = db.Ayah_Words.Where(r => r.Sura_ID == sura_Id && r.Ayah_ID == ayah_Id && r.Word_Text == word_text).DefaultIfEmpty().FirstOrDefault();
                 // The menu item's Tag must hold an integer Mojam_ID, or the parse throws and no
                 // window opens.
-                OpenPageSearhMojamItem(objAyahWord.Word_Root, int.Parse(objItem.Tag.ToString()), objItem.Header.ToString());
+                if (objAyahWord == null) openNoFoundDataMsg();
+                else OpenPageSearhMojamItem(objAyahWord.Word_Root, int.Parse(objItem.Tag.ToString()), objItem.Header.ToString());
             }
             catch (Exception)
             {
@@ -491,10 +495,11 @@ namespace QuranApp.Pages
                 objSearchPage.Mojam_Name = MojamName;
 
                 int Sataus = await objSearchPage.previewData();
-                // Only 0 shows the message here. A negative status goes on to open the window.
-                if (Sataus == 0)
+                // Both 0 and -1 stop here. The status is passed on so that -1 gets the connection
+                // message.
+                if (Sataus <= 0)
                 {
-                    openNoFoundDataMsg();
+                    openNoFoundDataMsg(Sataus);
                     return;
                 }
                 objTabFrame.Navigate(objSearchPage);
@@ -632,14 +637,14 @@ namespace QuranApp.Pages
                     ayah_Id_To = int.Parse(run1.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
                 }
 
-                // An empty forward text means the start caret is at the very end of an ayah run,
-                // so the range starts at the next ayah. At the end of ayah 5 the range starts at
-                // 6.
-                if (textStart1.Trim() == "")
+                // An empty forward text means the start of a selection is at the very end of an
+                // ayah run, so the range starts at the next ayah. At the end of ayah 5 the range
+                // starts at 6. A bare caret keeps the ayah it sits in.
+                if (textStart1.Trim() == "" && !txtQuranPage.Selection.IsEmpty)
                     ayah_Id++;
-                // Likewise, an end caret at the very start of a run does not include that ayah.
+                // Likewise, a selection end at the very start of a run does not include that ayah.
                 // The range ends one ayah earlier.
-                if (textEnd.Trim() == "")
+                if (textEnd.Trim() == "" && !txtQuranPage.Selection.IsEmpty)
                     ayah_Id_To--;
                 // The Tag of the menu item holds the translation ID and its Header holds the name
                 // shown in the tab.

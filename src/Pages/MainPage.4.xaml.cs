@@ -69,7 +69,7 @@ namespace QuranApp.Pages
                       _searchedStr = this.searchedStr,
                       _searchedType = this.searchedType,
                       Ayah_Words_Values = ssa.ayah.Ayah_Words_Values
-                  }).OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? (long)r.Sura_Order_Download : r.Sura_ID).ToList();
+                  }).OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? (long)r.Sura_Order_Download : r.Sura_ID).ThenBy(r => r.Ayah_ID).ToList();
 
                 // This records the sort mode in effect for the copied text: "1" for download
                 // order, "0" for chapter number.
@@ -103,20 +103,21 @@ namespace QuranApp.Pages
                     {
                         // When the selection lies inside one verse, this copies words M_ID_From
                         // through M_ID_To, which are 1-based and inclusive. Example: 2 and 4 take
-                        // aya[1], aya[2] and aya[3]. An index past the word count throws, and the
-                        // handler then ends before the clipboard is set.
-                        for (int j = M_ID_From - 1; j < M_ID_To; j++)
+                        // aya[1], aya[2] and aya[3]. An M_ID_To past the word count stops at the
+                        // last word, and the number follows only when that word is copied.
+                        for (int j = M_ID_From - 1; j < M_ID_To && j < aya.Length; j++)
                         {
 
                             contentCopy += aya[j] + " ";
                         }
-                        if (M_ID_To != aya.Length)
+                        if (M_ID_To < aya.Length)
                         {
                             txtAyahNo = "";
                         }
+                        contentCopy += txtAyahNo;
 
                     }
-                    else if (i == 0)
+                    else if (ssa.Sura_ID == Sura_ID_From && ssa.Ayah_ID == Ayah_ID_From)
                     {
                         // The first verse of a multi-verse selection is copied from the selected
                         // start word to its end, followed by its number.
@@ -126,7 +127,7 @@ namespace QuranApp.Pages
                         }
                         contentCopy += txtAyahNo;
                     }
-                    else if (i == result.Count - 1)
+                    else if (ssa.Sura_ID == Sura_ID_To && ssa.Ayah_ID == Ayah_ID_To)
                     {
                         // For the last verse of a multi-verse selection, this copies words
                         // 1..M_ID_To. If M_ID_To is larger than the verse's word count, the whole
@@ -181,19 +182,26 @@ namespace QuranApp.Pages
                 int Ayah_ID_From = int.Parse(ssa.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
 
                 Run ssaTo = linkEnd.Parent as Run;
+                int Sura_ID_To = Sura_ID_From;
                 int Ayah_ID_To = Ayah_ID_From;
                 // When the selection end is not inside a Run, its parent paragraph carries a tag
                 // in the same "chapter##verse" form.
                 if (ssaTo == null)
                 {
                     Paragraph paragraph = (Paragraph)linkEnd.Parent;
-                    int.Parse(paragraph.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
+                    Sura_ID_To = int.Parse(paragraph.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
                     Ayah_ID_To = int.Parse(paragraph.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
                 }
                 else
                 {
-                    int.Parse(ssaTo.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
+                    Sura_ID_To = int.Parse(ssaTo.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
                     Ayah_ID_To = int.Parse(ssaTo.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
+                }
+                // A memory holds one sura, so a selection running into the next sura ends at the
+                // last verse of the starting one.
+                if (Sura_ID_To != Sura_ID_From)
+                {
+                    Ayah_ID_To = (int)db.Ayahs.Where(r => r.Sura_ID == Sura_ID_From).Max(r => r.Ayah_ID);
                 }
 
                 MemoryPage mp = new MemoryPage()

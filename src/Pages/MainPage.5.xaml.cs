@@ -118,7 +118,8 @@ namespace QuranApp.Pages
                 // is not picked.
                 Ayah_Words objWord = db.Ayah_Words.Where(r => r.Sura_ID == Sura_ID && r.Ayah_ID == Ayah_ID && r.Word_Text == selectedWord).DefaultIfEmpty().FirstOrDefault();
 
-                OpenPageSearhWordExactly(objWord.Word_Text);
+                if (objWord == null) openNoFoundDataMsg();
+                else OpenPageSearhWordExactly(objWord.Word_Text);
             }
             catch (Exception exp)
             {
@@ -173,7 +174,8 @@ namespace QuranApp.Pages
 
                 Ayah_Words objWord = db.Ayah_Words.Where(r => r.Sura_ID == Sura_ID && r.Ayah_ID == Ayah_ID && r.Word_Text == selectedWord).DefaultIfEmpty().FirstOrDefault();
 
-                OpenPageSearhWordNonMshkl(objWord.ArabicWordNMAlif);
+                if (objWord == null) openNoFoundDataMsg();
+                else OpenPageSearhWordNonMshkl(objWord.ArabicWordNMAlif);
             }
             catch (Exception exp)
             {
@@ -215,7 +217,8 @@ namespace QuranApp.Pages
 
                 Ayah_Words objWord = db.Ayah_Words.Where(r => r.Sura_ID == Sura_ID && r.Ayah_ID == Ayah_ID && r.Word_Text == selectedWord).DefaultIfEmpty().FirstOrDefault();
 
-                OpenPageSearhWordNonMshklAlif(objWord.ArabicWordNMAlif);
+                if (objWord == null) openNoFoundDataMsg();
+                else OpenPageSearhWordNonMshklAlif(objWord.ArabicWordNMAlif);
 
 
             }
@@ -264,6 +267,7 @@ namespace QuranApp.Pages
                 int Ayah_ID = int.Parse(start_objItem.Tag.ToString().Split(new String[] { "##" }, StringSplitOptions.None)[1]);
                 // If the end falls in the same verse, the range defaults to that one verse.
                 int Ayah_ID_TO = Ayah_ID;
+                int End_Sura_ID = Sura_ID;
 
                 Run End_objItem = (en.Parent as Run);
                 // The selection end can sit in a Paragraph instead of a Run. The Paragraph's Tag
@@ -271,13 +275,19 @@ namespace QuranApp.Pages
                 if (End_objItem == null)
                 {
                     Paragraph P_End_objItem = (Paragraph)en.Parent;
-                    int End_Sura_ID = int.Parse(P_End_objItem.Tag.ToString().Split(new String[] { "##" }, StringSplitOptions.None)[0]);
+                    End_Sura_ID = int.Parse(P_End_objItem.Tag.ToString().Split(new String[] { "##" }, StringSplitOptions.None)[0]);
                     Ayah_ID_TO = int.Parse(P_End_objItem.Tag.ToString().Split(new String[] { "##" }, StringSplitOptions.None)[1]);
                 }
                 else
                 {
-                    int End_Sura_ID = int.Parse(End_objItem.Tag.ToString().Split(new String[] { "##" }, StringSplitOptions.None)[0]);
+                    End_Sura_ID = int.Parse(End_objItem.Tag.ToString().Split(new String[] { "##" }, StringSplitOptions.None)[0]);
                     Ayah_ID_TO = int.Parse(End_objItem.Tag.ToString().Split(new String[] { "##" }, StringSplitOptions.None)[1]);
+                }
+                // A bookmark holds one sura, so a selection running into the next sura ends at
+                // the last verse of the starting one.
+                if (End_Sura_ID != Sura_ID)
+                {
+                    Ayah_ID_TO = (int)db.Ayahs.Where(r => r.Sura_ID == Sura_ID).Max(r => r.Ayah_ID);
                 }
 
                 BookMarkPage objSearchPage = new BookMarkPage();
@@ -581,8 +591,9 @@ namespace QuranApp.Pages
                         cmbAyah.Items.Add(searchAyas[i].DowenLoadedAyah);
                     }
 
-                    // Selects the DowenLoadedAyah of the row whose Ayah_ID equals selectedAyah.
-                    cmbAyah.SelectedItem = searchAyas.Where(r => r.Ayah_ID == selectedAyah).DefaultIfEmpty().FirstOrDefault().DowenLoadedAyah;
+                    // Selects the DowenLoadedAyah of the row whose Ayah_ID equals selectedAyah, or
+                    // nothing when no row has it.
+                    cmbAyah.SelectedItem = searchAyas.Where(r => r.Ayah_ID == selectedAyah).DefaultIfEmpty().FirstOrDefault()?.DowenLoadedAyah;
                 }
                 _MustLoadData = true;
             }

@@ -138,13 +138,16 @@ namespace QuranApp.Pages
                             }
                             getMainWindow().showLoader(false);
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            Settings.setLog("Page1 MainGrid_Loaded", ex, Settings.LogTypes.ERROR);
+                            getMainWindow().showLoader(false);
+                            System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية"
+                                    , System.Windows.MessageBoxButton.OK);
                         }
                     }));
 
-                    // Reached even when a fill call fails, because the inner catch swallows it;
+                    // Reached even when a fill call fails, because the inner catch handles it;
                     // only an exception from Invoke itself leaves _firstOpen true.
                     _firstOpen = false;
                 }
@@ -218,8 +221,9 @@ namespace QuranApp.Pages
         }
         private void MainGrid_Loaded(object sender, RoutedEventArgs e)
         {
-            // The handlers are added on every Loaded of the grid, so each load adds another DoWork
-            // subscription.
+            // Once the first load has run (or while it runs) the worker is not started again, so
+            // the handlers are added once.
+            if (!_firstOpen || workerOnLoad.IsBusy) return;
             workerOnLoad.DoWork += new DoWorkEventHandler(this.workerOnLoad_DoWork);
             workerOnLoad.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.workerOnLoad_RunWorkerCompleted);
             workerOnLoad.ProgressChanged += new ProgressChangedEventHandler(this.workerOnLoad_ProgressChanged);

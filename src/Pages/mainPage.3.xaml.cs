@@ -88,7 +88,8 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-
+                Settings.setLog("Page1 OpenPageSearhIrabItem", ex, Settings.LogTypes.ERROR);
+                System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", System.Windows.MessageBoxButton.OK);
             }
         }
 
@@ -153,6 +154,8 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
+                Settings.setLog("Page1 OpenPageSearhIrabNewTab", ex, Settings.LogTypes.ERROR);
+                System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", System.Windows.MessageBoxButton.OK);
             }
             finally
             {
@@ -254,11 +257,11 @@ namespace QuranApp.Pages
                 objSearchPage.Sura_ID = Sura_ID;
                 objSearchPage.Ayah_ID = Ayah_ID;
                 int result = await objSearchPage.fillMajaz(0);
-                // Only a zero result counts as no data here, and the message always gets 0. The
-                // other callers treat any result of 0 or less as no data and pass the result on.
-                if (result == 0)
+                // A result of 0 or less counts as no data, and the result is passed on so that -1
+                // gets the connection message.
+                if (result <= 0)
                 {
-                    openNoFoundDataMsg(0);
+                    openNoFoundDataMsg(result);
                     return;
                 }
 
@@ -291,7 +294,8 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-
+                Settings.setLog("Page1 OpenPageSearhMajazItem", ex, Settings.LogTypes.ERROR);
+                System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", System.Windows.MessageBoxButton.OK);
             }
             finally
             {
@@ -355,7 +359,8 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-
+                Settings.setLog("Page1 OpenPageSearhMajazNewTab", ex, Settings.LogTypes.ERROR);
+                System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", System.Windows.MessageBoxButton.OK);
             }
             finally
             {
@@ -415,7 +420,7 @@ namespace QuranApp.Pages
                                                           _searchedStr = this.searchedStr,
                                                           _searchedType = this.searchedType,
                                                           Ayah_Words_Values = ssa.ayah.Ayah_Words_Values,
-                                                      }).OrderBy(r => (cmbSortSearch.SelectedIndex == 1) ? r.Sura_Order_Download : r.Sura_ID).ToList();
+                                                      }).OrderBy(r => (cmbSortSearch.SelectedIndex == 1) ? r.Sura_Order_Download : r.Sura_ID).ThenBy(r => r.Ayah_ID).ToList();
 
                 // The heading number below is read back from this text, so this line must stay
                 // before the loop. "1" numbers suras by Sura_Order_Download and "0" by Sura_ID.
