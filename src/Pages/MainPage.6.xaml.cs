@@ -427,7 +427,6 @@ namespace QuranApp.Pages
                 try
                 {
 
-                    dbUser?.Dispose();
                     dbUser = new sqliteDBModel("DataDirectoryUser");
                     // Setting 12 holds the ID of the chosen weight set; if no row has that ID, set
                     // 1 is loaded instead.

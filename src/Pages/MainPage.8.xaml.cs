@@ -227,7 +227,6 @@ namespace QuranApp.Pages
 
                 try
                 {
-                    dbUser?.Dispose();
                     dbUser = new sqliteDBModel("DataDirectoryUser");
                     // Setting 12 holds the ID of the chosen weight set. A non-numeric value throws
                     // here, and the defaults declared above are kept.
