@@ -1,234 +1,553 @@
-using QuranApp.Entities;
-using QuranApp.sqliteModal;
-using QuranApp.Utilities;
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Data.Entity;
 using System.Windows;
 using System.Windows.Controls;
-using Newtonsoft.Json.Linq;
-using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Collections.Generic;
+using System.ComponentModel;
+using QuranApp.Utilities;
+using QuranApp.Entities;
+using QuranApp.sqliteModal;
+using MahApps.Metro.Controls;
+using System.Windows.Documents;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace QuranApp.Pages
 {
     /// <summary>
-    /// Interaction logic for MainPage.xaml
+    /// Interaction logic for SearchPage.xaml
     /// </summary>
-    public partial class MainPage : Page
+    public partial class SearchPage : Page
     {
-        private void btnSearchSearch_Click(object sender, RoutedEventArgs e)
+        private MetroWindow metroWindow;
+        sqliteDBModel db;
+        #region Variables
+        private string _searchedStr = "";
+        public string searchedStr
+        {
+            get { return _searchedStr; }
+            set { _searchedStr = value; }
+        }
+        private int _searchedType = 0;
+        public int searchedType
+        {
+            get { return _searchedType; }
+            set { _searchedType = value; }
+        }
+        private List<SurahAyahTemp> listSearch = new List<SurahAyahTemp>();
+        private readonly BackgroundWorker workerSearchMojam = new BackgroundWorker();
+        private int MojamCurrentRootID { get; set; }
+        #endregion
+
+        #region current object function
+        public SearchPage()
+        {              
+            InitializeComponent();
+
+            if (db == null)
+                db = new sqliteDBModel("DataDirectory");
+
+            // The handlers are attached once, in the constructor, so each search raises them once.
+            workerSearchMojam.DoWork += workerSearchMojam_DoWork;
+            workerSearchMojam.RunWorkerCompleted += workerSearchMojam_RunWorkerCompleted;
+            workerSearchMojam.ProgressChanged += workerSearchMojam_ProgressChanged;
+        } 
+        
+        public async Task<int> previewData()
+        {
+            int retVal = 0;
+            string mojam_str = "";
+            if (_searchedType == (int)Settings.SearchType.MOJAM)
+            {
+                retVal = await fillDataRootMojam();
+                mojam_str = " (" + Mojam_Name + ")";
+            }
+            this.lblSearchedText.Content = searchedStr + mojam_str;
+            this.lblSearchedText2.Content = searchedStr + mojam_str;
+            return retVal;
+        }
+
+        #endregion
+
+        #region Data Read & Write
+        private async Task<int> fillDataRootMojam()
         {
             try
             {
-
-                // Strips non-Arabic characters and folds the hamza, wasla and madda alif forms
-                // into a bare alif, so "أمر" and "امر" search the same.
-                var strSearch = GeneralFunctions.getArabicCharsOnly(txtSearchSearch.Text.Trim()).Replace("أ", "ا").Replace("إ", "ا").Replace("ٱ", "ا").Replace("آ", "ا");
-                // Starts from the current list, so an empty search or an unmatched type tag
-                // re-shows listSearch unchanged.
-                List<SurahAyahTemp> tmpOrginial = listSearch;
-                // 0 means no filter was applied. The value is copied onto every record with the
-                // search string.
-                int SearchType = 0;
-                // A failure while filtering is logged and shown, and the grid keeps its rows.
-                try
+                string SystemFont = new Settings().SystemFont;
+                int SystemFontSize = new Settings().SystemFontSize;
+                string searchStr = _searchedStr;
+                // From here on the page reports ROOT. A later previewData call therefore skips the
+                // fetch, since previewData only fetches for MOJAM.
+                this.Dispatcher.Invoke(() =>
                 {
-                    var searchType = (ComboBoxItem)cmbSearchSearch.SelectedItem;
-                    // A non-empty search with tag "0" is refused before any query runs. An empty
-                    // search skips filtering altogether.
-                    if (strSearch.Length > 0 && searchType.Tag.ToString() == "0")
-                    {
-                        MessageBox.Show("نرجو المعدرة!يرجى إختيار نوع البحث!", "تنبية", MessageBoxButton.OK);
-                        return;
-                    }
-                    if (strSearch.Length > 0)
-                    {
-                        if (searchType.Tag.ToString() == "1") //جذر المصحف
-                        {
-                            SearchType = 1;
-                            // One row comes out per matching word, so Distinct collapses an ayah
-                            // whose root occurs several times into a single row.
-                            tmpOrginial = (from su in db.Suras
-                                           join ay in db.Ayahs on su.Sura_ID equals ay.Sura_ID
-                                           join ssa in db.Ayah_Words on new { ay.Sura_ID, ay.Ayah_ID } equals new { ssa.Sura_ID, ssa.Ayah_ID }
-                                           where ssa.Word_Root == strSearch
-                                           select new SurahAyahTemp
-                                           {
-                                               Sura_ID = ay.Sura_ID,
-                                               Sura_Name_Ar = su.Sura_Name_Ar,
-                                               Sura_Name_En = su.Sura_Name_En,
-                                               Ayah_ID = ay.Ayah_ID,
-                                               Ayah_Text = ay.Ayah_Text,
-                                               Ayah_Text_2 = ay.Ayah_Text_2,
-                                               Ayah_Words_Count = ay.Ayah_Words_Count,
-                                               Ayah_Letter_Count = ay.Ayah_Letter_Count,
-                                               Sura_Order_Download = su.Sura_Order_Download,
-                                               JuzuNo = ay.JuzuNo,
-                                               Sura_Place_Download = su.Sura_Place_Download,
-                                               PageNO = ay.PageNO,
-                                               PageNoDownload = ay.PageNoDownload,
-                                               _searchedStr = searchedStr,
-                                               _searchedType = searchedType,
-                                               Ayah_Words_Values=ay.Ayah_Words_Values
-                                           })
-                       .Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID).ToList();
-                            CurrenSortSearch.Text = cmbSortSearch.SelectedIndex == 1 ? "1" : "0";
-                            // The join keeps only database matches whose ayah is already in
-                            // listSearch, so each search narrows the current results.
-                            tmpOrginial = (from newSearch in tmpOrginial
-                                           join oldSearch in listSearch on new { newSearch.Sura_ID, newSearch.Ayah_ID } equals new { oldSearch.Sura_ID, oldSearch.Ayah_ID }
-                                           select new SurahAyahTemp
-                                           {
-                                               Sura_ID = newSearch.Sura_ID,
-                                               Sura_Name_Ar = newSearch.Sura_Name_Ar,
-                                               Sura_Name_En = newSearch.Sura_Name_En,
-                                               Ayah_ID = newSearch.Ayah_ID,
-                                               Ayah_Text = newSearch.Ayah_Text,
-                                               Ayah_Text_2 = newSearch.Ayah_Text_2,
-                                               Ayah_Words_Count = newSearch.Ayah_Words_Count,
-                                               Ayah_Letter_Count = newSearch.Ayah_Letter_Count,
-                                               Sura_Order_Download = newSearch.Sura_Order_Download,
-                                               JuzuNo = newSearch.JuzuNo,
-                                               Sura_Place_Download = newSearch.Sura_Place_Download,
-                                               PageNO = newSearch.PageNO,
-                                               PageNoDownload = newSearch.PageNoDownload,
-                                               _searchedStr = searchedStr,
-                                               _searchedType = searchedType,
-                                               _OccID = oldSearch._OccID,
-                                               _RasmWord = oldSearch._RasmWord,
-                                               Ayah_Words_Values = newSearch.Ayah_Words_Values
-                                           })
-                       .Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID).ToList();
-                            CurrenSortSearch.Text = cmbSortSearch.SelectedIndex == 1 ? "1" : "0";
+                    _searchedStr = searchStr;
+                    _searchedType = (int)Settings.SearchType.ROOT;
+                });
 
-                        }
-                       
-                        else if (searchType.Tag.ToString() == "3") // الأحرف بالألف الممدودة
-                        {
-                            SearchType = 3;
-                            // Matches the whole stored word spelling exactly, not a substring.
-                            tmpOrginial = (from su in db.Suras
-                                           join ay in db.Ayahs on su.Sura_ID equals ay.Sura_ID
-                                           join ayw in db.Ayah_Words on new { ay.Sura_ID, ay.Ayah_ID } equals new { ayw.Sura_ID, ayw.Ayah_ID }
-                                           where ayw.ArabicWordNMAlif == strSearch
-                                           select new SurahAyahTemp
-                                           {
-                                               Sura_ID = ay.Sura_ID,
-                                               Sura_Name_Ar = su.Sura_Name_Ar,
-                                               Sura_Name_En = su.Sura_Name_En,
-                                               Ayah_ID = ay.Ayah_ID,
-                                               Ayah_Text = ay.Ayah_Text,
-                                               Ayah_Text_2 = ay.Ayah_Text_2,
-                                               Ayah_Words_Count = ay.Ayah_Words_Count,
-                                               Ayah_Letter_Count = ay.Ayah_Letter_Count,
-                                               Sura_Order_Download = su.Sura_Order_Download,
-                                               Sura_Place_Download = su.Sura_Place_Download,
-                                               JuzuNo = ay.JuzuNo,
-                                               PageNO = ay.PageNO,
-                                               PageNoDownload = ay.PageNoDownload,
-                                               _searchedStr = searchedStr,
-                                               _searchedType = searchedType,
-                                               Ayah_Words_Values=ay.Ayah_Words_Values
-                                           })
-                       .Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID).ToList();
-                            CurrenSortSearch.Text = cmbSortSearch.SelectedIndex == 1 ? "1" : "0";
-                            tmpOrginial = (from newSearch in tmpOrginial
-                                           join oldSearch in listSearch on new { newSearch.Sura_ID, newSearch.Ayah_ID } equals new { oldSearch.Sura_ID, oldSearch.Ayah_ID }
-                                           select new SurahAyahTemp
-                                           {
-                                               Sura_ID = newSearch.Sura_ID,
-                                               Sura_Name_Ar = newSearch.Sura_Name_Ar,
-                                               Sura_Name_En = newSearch.Sura_Name_En,
-                                               Ayah_ID = newSearch.Ayah_ID,
-                                               Ayah_Text = newSearch.Ayah_Text,
-                                               Ayah_Text_2 = newSearch.Ayah_Text_2,
-                                               Ayah_Words_Count = newSearch.Ayah_Words_Count,
-                                               Ayah_Letter_Count = newSearch.Ayah_Letter_Count,
-                                               Sura_Order_Download = newSearch.Sura_Order_Download,
-                                               Sura_Place_Download = newSearch.Sura_Place_Download,
-                                               JuzuNo = newSearch.JuzuNo,
-                                               PageNO = newSearch.PageNO,
-                                               PageNoDownload = newSearch.PageNoDownload,
-                                               _searchedStr = searchedStr,
-                                               _searchedType = searchedType,
-                                               _OccID = oldSearch._OccID,
-                                               _RasmWord = oldSearch._RasmWord,
-                                               Ayah_Words_Values = newSearch.Ayah_Words_Values
-                                           })
-                       .Distinct().OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID).ToList();
-                            CurrenSortSearch.Text = cmbSortSearch.SelectedIndex == 1 ? "1" : "0";
-                        }
-                        else if (searchType.Tag.ToString() == "5") // نص الآيات
-                        {
-                            SearchType = 5;
-                            // This type queries no database. It filters listSearch in memory by
-                            // substring, so part of a word also matches.
-                            tmpOrginial = listSearch
-                        .Where(r => r.Ayah_Text_2.Contains(strSearch))
-                        .OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID).ToList();
-                            CurrenSortSearch.Text = cmbSortSearch.SelectedIndex == 1 ? "1" : "0";
-                        }
-                    }
-                }
-                catch (Exception ex)    {
-                    Settings.setLog("SearchPage btnSearchSearch_Click", ex, Settings.LogTypes.ERROR);
-                    MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
-                    return;
-                }
-           
-                // Sorting again here covers the path where no filter ran and tmpOrginial is still
-                // the unsorted listSearch. Index 1 sorts by Sura_Order_Download, otherwise by
-                // Sura_ID.
-                List<SurahAyahTemp> tmp = tmpOrginial.OrderBy(r => cmbSortSearch.SelectedIndex == 1 ? r.Sura_Order_Download : r.Sura_ID).ToList();
-                // Records which order the grid now shows.
-                CurrenSortSearch.Text = cmbSortSearch.SelectedIndex == 1 ? "1" : "0";
+                MojamApiData mojamApiData = await ApiService.GetMajamDetails(searchStr);
 
-                showLoader();
+                //get data
+                List<MojamApi> mojamApi = mojamApiData.mojamApi;
+                // Each load replaces the entries and the shared text of the previous root.
+                Mojam_Text_Header = new List<string>();
+                Mojam_Text_Body = new List<string>();
+                Mojam_Text = "";
 
-                Dispatcher.Invoke(() =>
-                  {
-                      // Each record gets the normalized search string and type before
-                      // GetSearchedColor is read. Reading it evaluates the property now, and the
-                      // value is discarded. DoEvents keeps the window responsive during long
-                      // result lists.
-                      foreach (var rec in tmp)
-                      {
-                          rec._searchedStr2 = strSearch;
-                          rec._searchedType2 = SearchType;
-                          // The rows kept from listSearch hold their runs cached: rebuild them.
-                          rec._mustUpdate = true;
-                          var tmpCol = rec.GetSearchedColor;
-                          DoEvents();
-                      }
-                  }, System.Windows.Threading.DispatcherPriority.Background);
-
-                // Groups appear in the order their first item is met, so tmp must already be
-                // sorted for chapters to follow the chosen order.
-                ListCollectionView Sura_Group = new ListCollectionView(tmp.ToList());
-                lblTotalAyah.Content = tmp.Count();
-                // Ayah count and occurrence count differ when one ayah holds the term more than
-                // once.
-                lblTotalOccurrenceWords.Content = tmp.Sum(r => r.SearchOccurrenceWords);
-                // Groups rows by Sura_ID, so results are shown per chapter; the rasm grid groups
-                // them by written form first, as fillDataRasm does.
-                if (IsRasmGridActive)
+                this.Dispatcher.Invoke(() =>
                 {
-                    Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("_RasmWord"));
+                    txtMojam.Inlines.Clear();
+                    letterWeightPnl.Visibility = Visibility.Hidden;
+                    gridMojam.Visibility = Visibility.Visible;
+                    stackMojamSearch.Visibility = Visibility.Visible;
+
+                    string tmp_Mojam_ID = "";
+                    for (int i = 0; i < mojamApi.Count; i++)
+                    {
+                        MojamApi mojamApi1 = mojamApi[i];
+                        string VersePattern = Environment.NewLine;
+                        //تغير المعجم
+                        if (mojamApi1.Mojam_ID != tmp_Mojam_ID)
+                        {
+                            // The first heading has no leading blank line; later headings are
+                            // separated from the text above.
+                            if (tmp_Mojam_ID != "")
+                            {
+                                txtMojam.Inlines.Add(new Run(Environment.NewLine + "* " + mojamApi1.Mojam_Name + Environment.NewLine)
+                                {
+                                    FontSize = 28,
+                                    FontWeight = FontWeights.Bold
+                                });
+                                Mojam_Text += Environment.NewLine + "* " + mojamApi1.Mojam_Name + Environment.NewLine;
+                            }
+                            else
+                            {
+                                txtMojam.Inlines.Add(new Run("* " + mojamApi1.Mojam_Name + Environment.NewLine)
+                                {
+                                    FontSize = 28,
+                                    FontWeight = FontWeights.Bold
+                                });
+                                Mojam_Text += "* " + mojamApi1.Mojam_Name + Environment.NewLine;
+                            }
+                        }
+
+                        // One header is added per entry, not per dictionary, so Mojam_Text_Header
+                        // stays index-aligned with Mojam_Text_Body. The search worker depends on
+                        // this.
+                        Mojam_Text_Header.Add("* " + mojamApi1.Mojam_Name + Environment.NewLine);
+                        tmp_Mojam_ID = mojamApi1.Mojam_ID;
+
+                        txtMojam.Inlines.Add(new Run(mojamApi1.Text + VersePattern)
+                        {
+                            FontSize = 18
+                        });
+                        Mojam_Text += mojamApi1.Text + VersePattern;
+                        Mojam_Text_Body.Add(mojamApi1.Text + VersePattern);
+                    }
+                });
+
+                // Returns the number of entries when there are any, otherwise the service's
+                // Status. The catch below makes it return 0 on any exception.
+                if (mojamApi.Count() > 0)
+                {
+                    return mojamApi.Count();
                 }
-                Sura_Group.GroupDescriptions.Add(new PropertyGroupDescription("Sura_ID"));
-                DataGrid grid = IsRasmGridActive ? dataGridRasm : dataGrid;
-                Dispatcher.Invoke(new Action(() =>
-                { try { grid.Items.Clear(); }catch {}; grid.ItemsSource = Sura_Group; grid.UnselectAll(); }));
-                
-                CalcLettersDuplicatesSearch();
+                else
+                {
+                    return mojamApiData.Status;
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
+            {
+                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+            }
+            return 0;
+        }
+        #endregion
+
+        #region UI Events
+        private void MainGrid_Loaded(object sender, RoutedEventArgs e)
+        {
+            btnPageNext.Visibility = Visibility.Hidden;
+            btnPagePrev.Visibility = Visibility.Hidden;
+            // Set once when the grid loads: 200 below the main grid's height, leaving room for the
+            // rows above. Later resizes do not update it.
+            gridMojam.MaxHeight = MainGrid.ActualHeight - 200;
+        }
+
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+        }
+        #endregion
+
+        #region Search mojam Text
+        List<string> Mojam_Text_Header;
+        List<string> Mojam_Text_Body;
+        string Mojam_Text;
+        public string Mojam_Name { get; set; }
+        public int Mojam_ID { get; set; }
+        /// <summary>
+        /// Runs on the worker thread. Every read or write of a control goes through
+        /// Dispatcher.Invoke.
+        /// </summary>
+        private void workerSearchMojam_DoWork(object sender, DoWorkEventArgs e)
+        {
+            try
+            {
+                this.Dispatcher.Invoke(async () =>
+                {
+                    showLoader();
+                }, System.Windows.Threading.DispatcherPriority.Background);
+
+                Run selectedFirstSearchRun = null;
+
+                this.Dispatcher.Invoke(async () =>
+                {
+                    // Clears the entries drawn by fillDataRootMojam, since the loop below redraws
+                    // every entry with highlights.
+                    txtMojam.Text = "";
+                }, System.Windows.Threading.DispatcherPriority.Background);
+
+                bool isMatchSearch = false;
+                string mojam_Name = "";
+                string mojamSearchedStr = "";
+
+                // The search text is read on the UI thread. It is trimmed, so a search made only
+                // of spaces matches nothing.
+                this.Dispatcher.Invoke(async () =>
+                {
+                    mojamSearchedStr = txtMojamSearch.Text.Trim();
+                }, System.Windows.Threading.DispatcherPriority.Background);
+
+                for (int countBody = 0; countBody < Mojam_Text_Body.Count; countBody++)
+                {
+                    string Mojam_Text_Copy = Mojam_Text_Body[countBody];
+                    List<int> fromIndexList = new List<int>();
+                    List<int> toIndexList = new List<int>();
+
+                    if (mojamSearchedStr.Length > 0)
+                    {
+                        for (int i = 0; i < Mojam_Text_Copy.Length; i++)
+                        {
+                            if (Mojam_Text_Copy[i] == mojamSearchedStr[0])
+                            {
+                                bool isFoundString = false;
+                                int firstIndex = -1;
+                                int lastIndex = -1;
+
+                                // Matches the search string character by character starting at i.
+                                // A text character that isArabicCharsOnly rejects is skipped: l--
+                                // then l++ keeps l in place. An accepted character that differs
+                                // ends the attempt. Example: with '-' rejected and A, B, C
+                                // accepted, searching "AB" in "CA-BC" gives firstIndex 1 and
+                                // lastIndex 3, so "A-B" is highlighted.
+                                for (int j = i, l = 0; j < Mojam_Text_Copy.Length; j++)
+                                {
+                                    //check substring
+                                    if (mojamSearchedStr[l] == Mojam_Text_Copy[j])
+                                    {
+                                        if (l == 0)
+                                            firstIndex = j;
+                                        if (l == mojamSearchedStr.Length - 1)
+                                        {
+                                            // If the character right after the last matched letter
+                                            // is rejected by isArabicCharsOnly, it joins the
+                                            // highlighted range. Only one such character is taken.
+                                            if (j + 1 < Mojam_Text_Copy.Length)
+                                            {
+                                                if (!GeneralFunctions.isArabicCharsOnly(Mojam_Text_Copy[j + 1].ToString()))
+                                                {
+                                                    j++;
+                                                }
+                                            }
+                                            lastIndex = j;
+                                            // The outer loop resumes after the match, so matches
+                                            // never overlap. If the text ends before the whole
+                                            // string matches, isFoundString stays false and
+                                            // nothing is recorded.
+                                            i = j;
+                                            isFoundString = true;
+                                            break;
+                                        }
+                                    }
+                                    else if (!GeneralFunctions.isArabicCharsOnly(Mojam_Text_Copy[j].ToString()))
+                                    {
+                                        l--;
+                                    }
+                                    else
+                                    {
+                                        isFoundString = false;
+                                        break;
+                                    }
+                                    l++;
+                                }
+
+                                if (isFoundString)
+                                {
+                                    fromIndexList.Add(firstIndex);
+                                    toIndexList.Add(lastIndex);
+                                }
+                            }
+                        }
+                    }
+
+                    //print mojam name
+                    if (mojam_Name != Mojam_Text_Header[countBody])
+                    {
+                        this.Dispatcher.Invoke(async () =>
+                        {
+                            txtMojam.Inlines.Add(new Run(Mojam_Text_Header[countBody])
+                            {
+                                FontSize = 28,
+                                FontWeight = FontWeights.Bold
+                            });
+                        }, System.Windows.Threading.DispatcherPriority.Background);
+                    }
+                    mojam_Name = Mojam_Text_Header[countBody];
+
+                    //print Mojam_Text_Body                    
+
+                    int lastIndexSubsring = 0;
+                    if (fromIndexList.Count > 0)
+                    {
+                        isMatchSearch = true;
+                        for (int k = 0; k < fromIndexList.Count; k++)
+                        {
+                            // Dispatcher.Invoke runs synchronously, and the lambda has no await.
+                            // So it finishes before lastIndexSubsring is advanced below, and it
+                            // reads the current k and lastIndexSubsring.
+                            this.Dispatcher.Invoke(async () =>
+                            {
+                                txtMojam.Inlines.Add(new Run(Mojam_Text_Copy.Substring(lastIndexSubsring, fromIndexList[k] - lastIndexSubsring)));
+                                // This is set again for each entry that has a match. It ends up as
+                                // the first highlight of the last matching entry, not of the whole
+                                // text.
+                                if (k == 0)
+                                {
+                                    selectedFirstSearchRun = new Run(Mojam_Text_Copy.Substring(fromIndexList[k], toIndexList[k] - fromIndexList[k] + 1))
+                                    {
+                                        Background = Brushes.Aqua
+                                    };
+                                    txtMojam.Inlines.Add(selectedFirstSearchRun);
+                                }
+                                else
+                                {
+                                    txtMojam.Inlines.Add(new Run(Mojam_Text_Copy.Substring(fromIndexList[k], toIndexList[k] - fromIndexList[k] + 1))
+                                    {
+                                        Background = Brushes.Aqua
+                                    });
+                                }
+                            }, System.Windows.Threading.DispatcherPriority.Background);
+                            lastIndexSubsring = toIndexList[k] + 1;
+                        }
+                    }
+                    this.Dispatcher.Invoke(async () =>
+                    {
+                        // Writes the text after the last match, leaving out the final character.
+                        // Every body entry ends with Environment.NewLine (see VersePattern).
+                        txtMojam.Inlines.Add(new Run(Mojam_Text_Copy.Substring(lastIndexSubsring, Mojam_Text_Copy.Length - lastIndexSubsring - 1)));
+                    }, System.Windows.Threading.DispatcherPriority.Background);
+                }
+
+                this.Dispatcher.Invoke(async () =>
+                {
+                    // The box is read again here. An empty search still redraws the text without
+                    // highlights before the prompt is shown.
+                    if (txtMojamSearch.Text.Trim() == "")
+                    {
+                        MessageBox.Show("الرجاء إدخال كلمة البحث", "تنبية", MessageBoxButton.OK);
+                    }
+                    else if (!isMatchSearch)
+                    {
+                        MessageBox.Show("نرجو المعدرة! لا نتائج بحث!", "تنبية", MessageBoxButton.OK);
+                    }
+                }, System.Windows.Threading.DispatcherPriority.Background);
+
+                if (selectedFirstSearchRun != null)
+                {
+                    this.Dispatcher.Invoke(async () =>
+                    {
+                        selectedFirstSearchRun.BringIntoView();
+                    }, System.Windows.Threading.DispatcherPriority.Background);
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+            finally
+            {
+                this.Dispatcher.Invoke(async () =>
+                {
+                    hideLoader();
+                }, System.Windows.Threading.DispatcherPriority.Background);
+            }
+        }
+
+        private void workerSearchMojam_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+        }
+        private void workerSearchMojam_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+
+        }
+        /// <summary>
+        /// RunWorkerAsync throws while a search is still running. The catch drops that second
+        /// request.
+        /// </summary>
+        private void SearchMojam()
+        {
+            try
+            {
+                //search
+                workerSearchMojam.RunWorkerAsync();
+            }
+            catch (Exception ex)
             {
             }
-            // Runs after the outer catch, so the loader is hidden even when the search failed.
-            hideLoader();
+        }
+        #endregion
+        #region Loader        
+        private MainWindow getMainWindow()
+        {
+            // The program's main window, also when the page is shown in a window of its own.
+            MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
+            return mainWindow;
+        }
+        private void showLoader()
+        {
+            this.Dispatcher.Invoke(() =>
+            {
+                getMainWindow().showLoader(true);
+            }, System.Windows.Threading.DispatcherPriority.Background);
+        }
+        private void hideLoader()
+        {
+            this.Dispatcher.Invoke(() =>
+            {
+                // The worker can finish after the page has left the window. This try keeps that
+                // case from throwing, whereas showLoader has no such guard.
+                try
+                {
+                    getMainWindow().showLoader(false);
+                }
+                catch (Exception ex)
+                {
+                }
+            }, System.Windows.Threading.DispatcherPriority.Background);
+        }
+        #endregion
+        #region Do Events
+        /// <summary>
+        /// An empty delegate invoked at Background priority returns only after pending
+        /// higher-priority dispatcher work, such as input and rendering, has run.
+        /// </summary>
+        public static void DoEvents()
+        {
+            System.Windows.Application.Current.Dispatcher.Invoke(
+                System.Windows.Threading.DispatcherPriority.Background,
+                new System.Action(delegate { }));
+        }
+        #endregion
 
+        private void txtMojamSearch_KeyUp(object sender, KeyEventArgs e)
+        {
+
+        }
+
+        private void btnMojamSearch_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                //search
+                SearchMojam();
+            }
+            catch (Exception ee)
+            {
+            }
+        }
+
+        private void txtMojamSearch_KeyDown(object sender, KeyEventArgs e)
+        {
+            try
+            {
+                if (e.Key == Key.Enter)
+                {
+                    //search
+                    SearchMojam();
+                }                
+            }
+            catch (Exception ee)
+            {
+            }
+        }
+
+        private void btnPagePrev_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Sorting happens in memory after ToList. When there is no earlier root in this
+                // dictionary, search_Mojam is null, and reading Root throws into the empty catch,
+                // leaving the page unchanged.
+                Roots_Mojam search_Mojam = db.Roots_Mojam
+                   .Where(r => r.Mojam_ID == this.Mojam_ID && r.ID < this.MojamCurrentRootID)
+                   .ToList()
+                   .OrderByDescending(r => r.ID)
+                  .DefaultIfEmpty()
+                  .FirstOrDefault();
+                _searchedStr = search_Mojam.Root;
+                MojamCurrentRootID = (int)search_Mojam.ID;
+                fillDataRootMojam();
+            }
+            catch (Exception ee)
+            {
+            }
+        }
+
+        private void btnPageNext_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Same as the previous-page lookup, but takes the smallest higher ID. At the last
+                // root it is null, and the exception is swallowed.
+                Roots_Mojam search_Mojam = db.Roots_Mojam
+                   .Where(r => r.Mojam_ID == this.Mojam_ID && r.ID > this.MojamCurrentRootID)
+                   .ToList()
+                   .OrderBy(r => r.ID)
+                  .DefaultIfEmpty()
+                  .FirstOrDefault();
+                _searchedStr = search_Mojam.Root;
+                MojamCurrentRootID = (int)search_Mojam.ID;
+                fillDataRootMojam();
+            }
+            catch (Exception ee)
+            {
+            }
+        }                   
+
+        private void txtMojamSearch_GotFocus(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                new TouchKeyboardProvider().ChangeLanguageToArabic();
+            }
+            catch (Exception ee)
+            {
+            }
+        }
+
+        private void btnFacebook_Click(object sender, RoutedEventArgs e)
+        {
+            MainWindow mainWindow = getMainWindow();
+            // The shared text is the label plus everything accumulated in Mojam_Text.
+            mainWindow.openSharePage("https://www.quran-portal.example/mojam/" + _searchedStr, this.lblSearchedText.Content + Environment.NewLine + Mojam_Text, (int)Settings.ShareTpyeFlag.FACEBOOK);
+        }
+        private void btTwitter_Click(object sender, RoutedEventArgs e)
+        {
+            MainWindow mainWindow = getMainWindow();
+            mainWindow.openSharePage("https://www.quran-portal.example/mojam/" + _searchedStr, this.lblSearchedText.Content + Environment.NewLine + Mojam_Text, (int)Settings.ShareTpyeFlag.TWITTER);
         }
     }
 }

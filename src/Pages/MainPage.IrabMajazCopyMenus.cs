@@ -24,7 +24,7 @@ using System.Windows.Controls.Primitives;
 namespace QuranApp.Pages
 {
     /// <summary>
-    /// Interaction logic for mainPage.xaml
+    /// Interaction logic for MainPage.xaml
     /// </summary>
     public partial class MainPage : Page
     {
