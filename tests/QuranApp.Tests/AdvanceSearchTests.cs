@@ -4,7 +4,7 @@ using Xunit;
 
 namespace QuranApp.Tests
 {
-    /// <summary>J74: the advanced search of AdvanceSearchPage, through BL.getAdvanceData.</summary>
+    /// <summary>The advanced search of AdvanceSearchPage, through BL.getAdvanceData.</summary>
     public class AdvanceSearchTests
     {
         // WordType: 1 nouns, 2 verbs, 3 all; letterType -1 whole word; AdvanceSearchType 1 without diacritics.

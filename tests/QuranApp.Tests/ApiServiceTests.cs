@@ -106,7 +106,7 @@ namespace QuranApp.Tests
         }
 
         [Fact]
-        public async Task GetNews_GivesTheDatedItems_J08_J10()
+        public async Task GetNews_GivesTheDatedItems()
         {
             var news = await ApiService.GetNews();
 
@@ -116,7 +116,7 @@ namespace QuranApp.Tests
         }
 
         [Fact]
-        public async Task GetVideos_GivesTheDatedItems_J09_J11()
+        public async Task GetVideos_GivesTheDatedItems()
         {
             var videos = await ApiService.GetVideos();
 
@@ -126,7 +126,7 @@ namespace QuranApp.Tests
         }
 
         [Fact]
-        public async Task Translation_OfAVerse_J37_J64()
+        public async Task Translation_OfAVerse()
         {
             var names = await ApiService.GetTranslationsNames();
             var english = names.Single(r => r.ID == 1);
@@ -142,7 +142,7 @@ namespace QuranApp.Tests
         }
 
         [Fact]
-        public async Task TranslationPagination_PreviousAndNext_J65()
+        public async Task TranslationPagination_PreviousAndNext()
         {
             var next = Assert.Single((await ApiService.GetTranslationsPagination(1, 1, 2, 1)).TranslationsApi);
             Assert.Equal((1, 1, 3), (next.Translation_ID, next.Sura_ID, next.Ayah_ID));
@@ -152,7 +152,7 @@ namespace QuranApp.Tests
         }
 
         [Fact]
-        public async Task Irab_OfAVerse_FromEachBook_J38()
+        public async Task Irab_OfAVerse_FromEachBook()
         {
             var data = await ApiService.GetIrabDetails(1, 2);
 
@@ -162,7 +162,7 @@ namespace QuranApp.Tests
         }
 
         [Fact]
-        public async Task Majaz_OfAVerse_J39()
+        public async Task Majaz_OfAVerse()
         {
             var data = await ApiService.GetMajazDetails(113, 1);
 
@@ -172,7 +172,7 @@ namespace QuranApp.Tests
         }
 
         [Fact]
-        public async Task Dictionary_EntriesOfARoot_GroupedByDictionary_J40_J60()
+        public async Task Dictionary_EntriesOfARoot_GroupedByDictionary()
         {
             var data = await ApiService.GetMajamDetails("رحم");
 
@@ -196,7 +196,7 @@ namespace QuranApp.Tests
         }
 
         [Fact]
-        public async Task ReaderArchive_AtTheConfiguredAddress_ExtractsItsSoundFiles_J21()
+        public async Task ReaderArchive_AtTheConfiguredAddress_ExtractsItsSoundFiles()
         {
             // ReadersPage.GetReadersList builds the address so, and the download handler extracts
             // the archive into the reader's folder.

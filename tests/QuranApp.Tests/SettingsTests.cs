@@ -43,7 +43,7 @@ namespace QuranApp.Tests
         }
     }
 
-    /// <summary>J19: WeightsLettersPage saves and deletes letter-weight sets through Settings.</summary>
+    /// <summary>WeightsLettersPage saves and deletes letter-weight sets through Settings.</summary>
     [Collection("UserData")]
     public class LetterWeightsTests
     {

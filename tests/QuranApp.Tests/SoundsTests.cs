@@ -7,7 +7,7 @@ using Xunit;
 
 namespace QuranApp.Tests
 {
-    /// <summary>J58: StartEndLoopReader plays only one verse's part of a recitation file.</summary>
+    /// <summary>StartEndLoopReader plays only one verse's part of a recitation file.</summary>
     public class SoundsTests : IDisposable
     {
         // 8000 Hz, 16-bit mono: 16000 bytes a second, so 250 ms is byte 4000 and 500 ms byte 8000.
