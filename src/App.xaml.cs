@@ -40,8 +40,8 @@ namespace QuranApp
             try
             {
 
-                TouchKeyboardProvider tt = new TouchKeyboardProvider();
-                tt.HideTouchKeyboard();
+                TouchKeyboardProvider keyboardProvider = new TouchKeyboardProvider();
+                keyboardProvider.HideTouchKeyboard();
 
 
                 Settings.setLog("Application Exit", null, Settings.LogTypes.INFO);

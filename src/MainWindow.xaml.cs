@@ -67,8 +67,8 @@ namespace QuranApp
         {
             try
             {
-                var Response = Settings.getSettingByID(14);
-                if (Response != null && Response.Value == "1")
+                var setting = Settings.getSettingByID(14);
+                if (setting != null && setting.Value == "1")
                 {
                     checkUpdates();
                 }
@@ -117,9 +117,7 @@ namespace QuranApp
                 // rather than showing a stale count.
                 grdNewsLatestCount.Visibility = Visibility.Hidden;
 
-                List<News> Response = await ApiService.GetNews();
-
-                List<News> lstNews = Response;
+                List<News> lstNews = await ApiService.GetNews();
                 var LastOpenNewsDate = Settings.getSettingByID(10);
                 string LastOpenNewsDateText = LastOpenNewsDate?.Value ?? "";
 
@@ -152,9 +150,7 @@ namespace QuranApp
             {
                 grdVideosLatestCount.Visibility = Visibility.Hidden;
 
-                List<Video> Response = await ApiService.GetVideos();
-
-                List<Video> lstVideos = Response;
+                List<Video> lstVideos = await ApiService.GetVideos();
                 var LastOpenvideosDate = Settings.getSettingByID(11);
                 string LastOpenvideosDateText = LastOpenvideosDate?.Value ?? "";
 
@@ -303,8 +299,8 @@ namespace QuranApp
                     VerticalContentAlignment = VerticalAlignment.Stretch
                 };
 
-                var obj = new AboutUsPage();
-                f.Navigate(obj);
+                var page = new AboutUsPage();
+                f.Navigate(page);
 
                 item.Content = f;
                 item.CloseButtonEnabled = true;
@@ -340,13 +336,13 @@ namespace QuranApp
                 try
                 {
                     Frame frm = (e.ClosingTabItem as MetroTabItem).Content as Frame;
-                    Page Obj = frm.Content as Page;
+                    Page page = frm.Content as Page;
 
                     // Page-specific cleanup runs before the content is detached. Clearing
                     // Page.Content and Frame.Content drops the references the tab holds to the
                     // page tree.
-                    clearPage(Obj);
-                    Obj.Content = null;
+                    clearPage(page);
+                    page.Content = null;
                     frm.Content = null;
                 }
                 catch
@@ -387,8 +383,8 @@ namespace QuranApp
                     VerticalContentAlignment = VerticalAlignment.Stretch
                 };
 
-                var obj = new SettingsAppPage();
-                f.Navigate(obj);
+                var page = new SettingsAppPage();
+                f.Navigate(page);
 
                 item.Content = f;
                 item.CloseButtonEnabled = true;
@@ -827,10 +823,10 @@ namespace QuranApp
                         try
                         {
                             Frame frm = (mainTabs.Items[index] as MetroTabItem).Content as Frame;
-                            Page Obj = frm.Content as Page;
+                            Page page = frm.Content as Page;
 
-                            clearPage(Obj);
-                            Obj.Content = null;
+                            clearPage(page);
+                            page.Content = null;
                             frm.Content = null;
                         }
                         catch
@@ -869,10 +865,10 @@ namespace QuranApp
                             try
                             {
                                 Frame frm = (mainTabs.Items[i] as MetroTabItem).Content as Frame;
-                                Page Obj = frm.Content as Page;
+                                Page page = frm.Content as Page;
 
-                                clearPage(Obj);
-                                Obj.Content = null;
+                                clearPage(page);
+                                page.Content = null;
                                 frm.Content = null;
                             }
                             catch
@@ -913,10 +909,10 @@ namespace QuranApp
                             try
                             {
                                 Frame frm = (mainTabs.Items[i] as MetroTabItem).Content as Frame;
-                                Page Obj = frm.Content as Page;
+                                Page page = frm.Content as Page;
 
-                                clearPage(Obj);
-                                Obj.Content = null;
+                                clearPage(page);
+                                page.Content = null;
                                 frm.Content = null;
                             }
                             catch
@@ -937,17 +933,17 @@ namespace QuranApp
         /// Only VideosPage and NewsPage have extra cleanup. Other pages are only detached by the
         /// callers.
         /// </summary>
-        void clearPage(Page Obj)
+        void clearPage(Page page)
         {
             try
             {
-                if (Obj is VideosPage)
+                if (page is VideosPage)
                 {
-                    (Obj as VideosPage).ClearPage();
+                    (page as VideosPage).ClearPage();
                 }
-                if (Obj is NewsPage)
+                if (page is NewsPage)
                 {
-                    (Obj as NewsPage).ClearPage();
+                    (page as NewsPage).ClearPage();
                 }
             }
             catch (Exception E1)
@@ -982,8 +978,8 @@ namespace QuranApp
                     VerticalContentAlignment = VerticalAlignment.Stretch
                 };
 
-                var obj = new NewsPage();
-                f.Navigate(obj);
+                var page = new NewsPage();
+                f.Navigate(page);
 
                 item.Content = f;
                 item.CloseButtonEnabled = true;
@@ -1031,8 +1027,8 @@ namespace QuranApp
                     VerticalContentAlignment = VerticalAlignment.Stretch
                 };
 
-                var obj = new VideosPage();
-                f.Navigate(obj);
+                var page = new VideosPage();
+                f.Navigate(page);
 
                 item.Content = f;
                 item.CloseButtonEnabled = true;
@@ -1316,8 +1312,8 @@ namespace QuranApp
                     VerticalContentAlignment = VerticalAlignment.Stretch
                 };
 
-                var obj = new AdvanceSearchPage();
-                f.Navigate(obj);
+                var page = new AdvanceSearchPage();
+                f.Navigate(page);
 
                 item.Content = f;
                 item.CloseButtonEnabled = true;

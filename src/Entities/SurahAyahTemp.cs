@@ -84,7 +84,7 @@ namespace QuranApp.Entities
                 // space-separated search terms: two terms with 4 highlighted words gives 2. The
                 // exact phrase (1) and the pattern (10) count one highlight per hit and are not
                 // split. _searchedStr must not be null here.
-                var searchedStrLength = (_searchedType == 1 || _searchedType == 10) ? 1 : Math.Max(1, _searchedStr.Trim().Split(' ').Length);
+                var searchedStrLength = (_searchedType == (int)GeneralFunctions.PageSearchType.Simple || _searchedType == (int)GeneralFunctions.PageSearchType.Advance) ? 1 : Math.Max(1, _searchedStr.Trim().Split(' ').Length);
                 return (this._SearchOccurrenceWords) / searchedStrLength;
 
             }
@@ -154,10 +154,10 @@ namespace QuranApp.Entities
                 // columns.
                 int CurrenSura_ID = (int)this.Sura_ID;
                 int CurrenAyah_ID = (int)this.Ayah_ID;
-                List<Ayah_Words> list2 = new List<Ayah_Words>();
+                List<Ayah_Words> primaryWords = new List<Ayah_Words>();
                 List<int> indexes2 = new List<int>();
 
-                List<Ayah_Words> list2Colored2 = new List<Ayah_Words>();
+                List<Ayah_Words> secondaryWords = new List<Ayah_Words>();
                 /* **************************************************************************
                 Search for words (the substring search first then search in words by not best) begin
                 **************************************************************************** */
@@ -166,14 +166,14 @@ namespace QuranApp.Entities
 
                     if (this._searchedType2 == 1)
                     {
-                        list2Colored2 = (from r in db.Ayah_Words
+                        secondaryWords = (from r in db.Ayah_Words
                                          where r.Word_Root == this._searchedStr2 && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
                                          select r).ToList();
 
                     }
                     else if (this._searchedType2 == 3)
                     {
-                        list2Colored2 = (from r in db.Ayah_Words
+                        secondaryWords = (from r in db.Ayah_Words
                                          where r.ArabicWordNMAlif == this._searchedStr2 && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
                                          select r).ToList();
                     }
@@ -277,7 +277,7 @@ namespace QuranApp.Entities
                                 }
                             }
 
-                            list2Colored2 = (from r in db.Ayah_Words
+                            secondaryWords = (from r in db.Ayah_Words
                                              where WordIndexList.Contains(r.Word_ID) && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
                                              select r).ToList();
 
@@ -295,59 +295,59 @@ namespace QuranApp.Entities
                 Search for indexes (the best search) begin
                 **************************************************************************** */
                 List<searchedIndexes> searchedIndexList = new List<searchedIndexes>();
-                if (this._searchedType == 1)
+                if (this._searchedType == (int)GeneralFunctions.PageSearchType.Simple)
                 {
                     //---------Search for regexp الحاج البسيط
                     indexes2 = GeneralFunctions.AllIndexesOf(this.Ayah_Text, this._searchedStr);
                     //وجدنا اللفظ بعبارة اخرى ولاكن مع االحاج
-                    if (list2Colored2.Count > 0)
+                    if (secondaryWords.Count > 0)
                     {
                         // Turns secondary word hits into character offsets in Ayah_Text. The
                         // offset is the total length of the preceding words plus one space each.
-                        String[] aaa = Ayah_Text.Split(' ');//[...all ayah text words]
-                        for (int i = 0; i < list2Colored2.Count; i++)
+                        String[] ayahWords = Ayah_Text.Split(' ');//[...all ayah text words]
+                        for (int i = 0; i < secondaryWords.Count; i++)
                         {
                             string wordString = "";
-                            for (int j = 0; j < list2Colored2[i].Word_ID - 1; j++)
+                            for (int j = 0; j < secondaryWords[i].Word_ID - 1; j++)
                             {
-                                wordString += aaa[j] + " ";
+                                wordString += ayahWords[j] + " ";
                             }
                             // With the words "ab", "cde", "f" and Word_ID 3, the prefix "ab cde "
                             // gives index 7 and length 1. These offsets are drawn only if the
                             // primary search found at least one offset.
-                            searchedIndexList.Add(new searchedIndexes { index = wordString.Length, searchLength = aaa[list2Colored2[i].Word_ID - 1].Length });
+                            searchedIndexList.Add(new searchedIndexes { index = wordString.Length, searchLength = ayahWords[secondaryWords[i].Word_ID - 1].Length });
                         }
                     }
 
 
                 }
-                else if (this._searchedType == 2)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.Roots)
                 {
                     //---------Search for word root
-                    list2 = (from r in db.Ayah_Words
+                    primaryWords = (from r in db.Ayah_Words
                              where r.Word_Root == this._searchedStr
                              && r.Sura_ID == CurrenSura_ID
                              && r.Ayah_ID == CurrenAyah_ID
                              select r).ToList();
 
                 }
-                else if (this._searchedType == 5)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.SearchTextbox)
                 {
                     // do noting
                 }
-                else if (this._searchedType == 6)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.SearchRootTextbox)
                 {
                     //---------Search for word signs encode
-                    list2 = (from r in db.Ayah_Words
+                    primaryWords = (from r in db.Ayah_Words
                              where r.Word_Root == this._searchedStr
                              && r.Sura_ID == CurrenSura_ID
                              && r.Ayah_ID == CurrenAyah_ID
                              select r).ToList();
                 }
-                else if (this._searchedType == 7)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.WordExactly)
                 {
                     //---------Search for word text 
-                    list2 = (from r in db.Ayah_Words
+                    primaryWords = (from r in db.Ayah_Words
                              where r.Word_Text == this._searchedStr
                              && r.Sura_ID == CurrenSura_ID
                              && r.Ayah_ID == CurrenAyah_ID
@@ -355,31 +355,31 @@ namespace QuranApp.Entities
 
 
                 }
-                else if (this._searchedType == 8)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.WordNonMshkl)
                 {
                     //---------Search for BasicSearchEqaul
-                    list2 = (from r in db.Ayah_Words
+                    primaryWords = (from r in db.Ayah_Words
                              where r.ArabicWordNMAlif == this._searchedStr
                              && r.Sura_ID == CurrenSura_ID
                              && r.Ayah_ID == CurrenAyah_ID
                              select r).ToList();
                 }
-                else if (this._searchedType == 9)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.WordNonMshklAlif)
                 {
                     //---------Search for البحث في الجروف  الهجائية
-                    list2 = (from r in db.Ayah_Words
+                    primaryWords = (from r in db.Ayah_Words
                              where r.ArabicWordNMAlif == this._searchedStr
                              && r.Sura_ID == CurrenSura_ID
                              && r.Ayah_ID == CurrenAyah_ID
                              select r).ToList();
                 }
-                else if (this._searchedType == 10)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.Advance)
                 {
                     // _indexesWordsSearch must not be null here. An empty list falls back to the
                     // regex search.
                     if (this._indexesWordsSearch.Count > 0)
                     {
-                        list2 = (from r in db.Ayah_Words
+                        primaryWords = (from r in db.Ayah_Words
                                  where _indexesWordsSearch.Contains(r.Word_ID)
                                  && r.Sura_ID == CurrenSura_ID
                                  && r.Ayah_ID == CurrenAyah_ID
@@ -393,27 +393,27 @@ namespace QuranApp.Entities
 
 
                     //وجدنا اللفظ بعبارة اخرى ولاكن مع االحاج
-                    if (list2Colored2.Count > 0)
+                    if (secondaryWords.Count > 0)
                     {
-                        String[] aaa = Ayah_Text.Split(' ');//[...all ayah text words]
-                        for (int i = 0; i < list2Colored2.Count; i++)
+                        String[] ayahWords = Ayah_Text.Split(' ');//[...all ayah text words]
+                        for (int i = 0; i < secondaryWords.Count; i++)
                         {
                             string wordString = "";
-                            for (int j = 0; j < list2Colored2[i].Word_ID - 1; j++)
+                            for (int j = 0; j < secondaryWords[i].Word_ID - 1; j++)
                             {
-                                wordString += aaa[j] + " ";
+                                wordString += ayahWords[j] + " ";
                             }
-                            searchedIndexList.Add(new searchedIndexes { index = wordString.Length, searchLength = aaa[list2Colored2[i].Word_ID - 1].Length });
+                            searchedIndexList.Add(new searchedIndexes { index = wordString.Length, searchLength = ayahWords[secondaryWords[i].Word_ID - 1].Length });
                         }
                     }
                 }
-                else if (this._searchedType == 11)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.RasmSearch)
                 {
                     // This word lookup is not limited to the current verse. Rendering matches by
                     // word text, so any verse word whose text equals a found word is highlighted.
                     List<Rasm> list = db.RasmSet.Where(r => r.OccID == this._OccID).ToList();
                     List<string> listRasmWord = list.Select(r => r.ArabicWordNMAlif).ToList();
-                    list2 = (from r in db.Ayah_Words
+                    primaryWords = (from r in db.Ayah_Words
                              where listRasmWord.Contains(r.Word_Text_2)
                              select r).ToList();
                 }
@@ -458,26 +458,26 @@ namespace QuranApp.Entities
 
                 // Precedence: word rows first, then character offsets, then the type-5 substring
                 // search. If none of these produced hits, the verse is one plain run.
-                if (list2.Count > 0)
+                if (primaryWords.Count > 0)
                 {
                     List<searchedIndexes> searchedIndexList2 = new List<searchedIndexes>();
-                    for (int i = 0; i < list2.Count; i++)
+                    for (int i = 0; i < primaryWords.Count; i++)
                     {
-                        searchedIndexList2.Add(new searchedIndexes { index = (int)list2[i].Word_ID, Word_Text = list2[i].Word_Text, backgroundStyle = getStyle(stylesName.dgBackgroundAyah) });
+                        searchedIndexList2.Add(new searchedIndexes { index = (int)primaryWords[i].Word_ID, Word_Text = primaryWords[i].Word_Text, backgroundStyle = getStyle(stylesName.dgBackgroundAyah) });
                     }
 
-                    if (list2Colored2.Count > 0)
+                    if (secondaryWords.Count > 0)
                     {
-                        for (int i = 0; i < list2Colored2.Count; i++)
+                        for (int i = 0; i < secondaryWords.Count; i++)
                         {
                             // IndexOf compares with Equals, so a secondary word is skipped only
                             // when it is the same object as a primary row.
-                            if (list2.IndexOf(list2Colored2[i]) == -1)
+                            if (primaryWords.IndexOf(secondaryWords[i]) == -1)
                             {
                                 searchedIndexList2.Add(new searchedIndexes
                                 {
-                                    index = (int)list2Colored2[i].Word_ID,
-                                    Word_Text = list2Colored2[i].Word_Text,
+                                    index = (int)secondaryWords[i].Word_ID,
+                                    Word_Text = secondaryWords[i].Word_Text,
                                     backgroundStyle = getStyle(stylesName.dgBackgroundAyah2)
                                 });
                             }
@@ -597,7 +597,7 @@ namespace QuranApp.Entities
                         }
                     }
                 }
-                else if (this._searchedType == 5)
+                else if (this._searchedType == (int)GeneralFunctions.PageSearchType.SearchTextbox)
                 {
 
                     List<int> StartFromIndex = new List<int>();
@@ -700,18 +700,18 @@ namespace QuranApp.Entities
                         }
 
 
-                        if (list2Colored2.Count > 0)
+                        if (secondaryWords.Count > 0)
                         {
-                            for (int j = 0; j < list2Colored2.Count; j++)
+                            for (int j = 0; j < secondaryWords.Count; j++)
                             {
-                                if (list2.IndexOf(list2Colored2[j]) == -1)
+                                if (primaryWords.IndexOf(secondaryWords[j]) == -1)
                                 {
                                     searchedIndexList2.Add(new searchedIndexes
                                     {
-                                        index = (int)list2Colored2[j].Word_ID,
-                                        Word_Text = list2Colored2[j].Word_Text,
+                                        index = (int)secondaryWords[j].Word_ID,
+                                        Word_Text = secondaryWords[j].Word_Text,
                                         backgroundStyle = getStyle(stylesName.dgBackgroundAyah2),
-                                        searchLength = list2Colored2[j].Word_Text.Length
+                                        searchLength = secondaryWords[j].Word_Text.Length
                                     });
                                 }
                             }

@@ -85,7 +85,7 @@ namespace QuranApp.Utilities
                 }
 
                 // word search
-                var result2 = (from s in context.CorpusSet.AsEnumerable()
+                var matches = (from s in context.CorpusSet.AsEnumerable()
                                where (letterType == -1 || s.FEATURES_Type == letterType) &&
                                ((AdvanceSearchType == 1 && ((letterType != -1 && Regex.IsMatch(s.FORMNM, searchStr)) || (letterType == -1 && Regex.IsMatch(s.Word_Text_2, searchStr)))) ||
                                (AdvanceSearchType == 2 && ((letterType != -1 && Regex.IsMatch(s.FORM, searchStr)) || (letterType == -1 && Regex.IsMatch(s.Word_Text, searchStr)))))
@@ -96,10 +96,10 @@ namespace QuranApp.Utilities
                                    Word_ID = s.Word_ID
                                }).Distinct();
 
-                // result2 is an in-memory sequence, so this join reads CorpusSet a second time.
+                // matches is an in-memory sequence, so this join reads CorpusSet a second time.
                 // The anonymous key property names a, b and c must match on both sides, or the
                 // join will not compile.
-                var corpus = (from ssa in result2
+                var corpus = (from ssa in matches
                               join ayw in context.CorpusSet on new { a = ssa.Sura_ID, b = ssa.Ayah_ID, c = ssa.Word_ID } equals new { a = ayw.Sura_ID, b = ayw.Ayah_ID, c = ayw.Word_ID }
                               select new { ssa, corpus = ayw }
                               into r

@@ -11,7 +11,7 @@ namespace QuranApp.Tests
         private static System.Collections.Generic.List<Entities.SurahAyahTemp> Search(int wordType, string pattern, bool isSpecSearch = false, int letterType = -1)
         {
             TestDatabase.Use();
-            return new BL().getAdvanceData(wordType, letterType, 1, pattern, 10, "", 18, isSpecSearch);
+            return new BL().getAdvanceData(wordType, letterType, 1, pattern, (int)GeneralFunctions.PageSearchType.Advance, "", 18, isSpecSearch);
         }
 
         [Fact]
