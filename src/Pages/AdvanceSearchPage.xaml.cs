@@ -352,7 +352,7 @@ namespace QuranApp.Pages
 
 
                 _searchedStr = strSearch.Trim();
-                _searchedType = 11;
+                _searchedType = (int)GeneralFunctions.PageSearchType.RasmSearch;
 
                 if (previewData(OccID) == 0)
                 {
@@ -449,7 +449,7 @@ namespace QuranApp.Pages
                 string strSearch = "";
                 this.Dispatcher.Invoke(new Action(() => strSearch = txtSearch.Text.Trim() + ""));
                 _searchedStr = strSearch.Trim();
-                _searchedType = 10;
+                _searchedType = (int)GeneralFunctions.PageSearchType.Advance;
 
                 if (previewData() == 0)
                 {
@@ -528,13 +528,13 @@ namespace QuranApp.Pages
             showLoader();
             int ResultCount = 0;
             string extraStr = "";
-            if (_searchedType == 10)
+            if (_searchedType == (int)GeneralFunctions.PageSearchType.Advance)
             {
                 IsRasmGridActive = false;
                 ResultCount = fillDataAdvance();
                 extraStr = " (بحث متقدم)";
             }
-            else if (_searchedType == 11)
+            else if (_searchedType == (int)GeneralFunctions.PageSearchType.RasmSearch)
             {
                 IsRasmGridActive = true;
                 ResultCount = fillDataRasm(OccID);
@@ -572,7 +572,7 @@ namespace QuranApp.Pages
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     FillFontsSearch(SystemFont, SystemFontSize);
-                    _searchedType = 10;
+                    _searchedType = (int)GeneralFunctions.PageSearchType.Advance;
                 }));
 
                 try
@@ -704,7 +704,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("AdvanceSearchPage fillDataAdvance", ex, Settings.LogTypes.ERROR);
             }
             // Reached only on failure. The success path returns above and previewData hides the
             // loader.
@@ -729,7 +729,7 @@ namespace QuranApp.Pages
                 {
                     FillFontsSearch(SystemFont, SystemFontSize);
                     _searchedStr = searchStr;
-                    _searchedType = 11;
+                    _searchedType = (int)GeneralFunctions.PageSearchType.RasmSearch;
                 }));
                 try
                 {
@@ -880,7 +880,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("AdvanceSearchPage fillDataRasm", ex, Settings.LogTypes.ERROR);
             }
             hideLoader();
 
@@ -1007,7 +1007,7 @@ namespace QuranApp.Pages
 
                 Entities.SurahAyahTemp selected = (Entities.SurahAyahTemp)dataGrid.SelectedItems[0];
 
-                if (_searchedType == 1) //Normal
+                if (_searchedType == (int)GeneralFunctions.PageSearchType.Simple) //Normal
                 {
                     List<int> IndexesStart = new List<int>();
                     List<int> IndexesEnd = new List<int>();
@@ -1079,7 +1079,7 @@ namespace QuranApp.Pages
                     }
                     para.Inlines.Add(new Run(TotalAyahString.Substring(longIndexesStart, TotalAyahString.Length - longIndexesStart - 1)));
                 }
-                else if (_searchedType == 2) //Root
+                else if (_searchedType == (int)GeneralFunctions.PageSearchType.Roots) //Root
                 {
                     Paragraph para = new Paragraph();
                     for (int i = 0; i < dataGrid.SelectedItems.Count; i++)
@@ -1114,17 +1114,17 @@ namespace QuranApp.Pages
                             && r.Ayah_ID == SurahAyahObj_.Ayah_ID).Min(r => r.Word_ID);
                         for (int j = 0; j < splitedStrs.Length; j++)
                         {
-                            bool isF = false;
+                            bool isFound = false;
                             for (int k = 0; k < searchWordInfo.Count(); k++)
                             {
                                 if (splitedStrs[j].Replace("\r", "").Replace("\n", "").Trim() == searchWordInfo[k].Word_Text.Trim())
                                 {
-                                    isF = true;
+                                    isFound = true;
                                     para.Inlines.Add(new Run(splitedStrs[j] + " ") { Foreground = Brushes.Red });
                                     break;
                                 }
                             }
-                            if (isF == false)
+                            if (isFound == false)
                             {
                                 para.Inlines.Add(new Run(splitedStrs[j] + " "));
                             }
@@ -1135,7 +1135,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillSelectionRows", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("AdvanceSearchPage fillSelectionRows", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -1160,7 +1160,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 dataGrid_MouseUp", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("AdvanceSearchPage dataGrid_MouseUp", ex, Settings.LogTypes.ERROR);
             }
             // The flag is cleared even when the recompute fails, so the next gesture does not
             // repeat a stale request.
@@ -1176,7 +1176,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 dataGrid_MouseUp", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("AdvanceSearchPage dataGrid_KeyUp", ex, Settings.LogTypes.ERROR);
             }
             isChangeSelectionGrid = false;
         }
@@ -1787,16 +1787,16 @@ namespace QuranApp.Pages
                 {
                     Entities.SurahAyahTemp SurahAyahObj_ = (sender as FrameworkElement).DataContext as Entities.SurahAyahTemp;
 
-                    MainPage Page_1 = new MainPage();
-                    Page_1.setSort(0);
-                    Page_1.setSearchType(0);
-                    Page_1._CurrentPageNo = SurahAyahObj_.PageNO;
-                    Page_1._CurrentPageNoDownload = SurahAyahObj_.PageNoDownload;
-                    Page_1._CurrentSuraNo = SurahAyahObj_.Sura_ID;
-                    Page_1._CurrentAyahNo = SurahAyahObj_.Ayah_ID;
-                    Page_1._searchedType = _searchedType;
-                    Page_1._searchedStr = _searchedStr;
-                    Page_1.fillPageData(SurahAyahObj_.PageNO, SurahAyahObj_.Sura_ID, SurahAyahObj_.Ayah_ID, true);
+                    MainPage mainPage = new MainPage();
+                    mainPage.setSort(0);
+                    mainPage.setSearchType(0);
+                    mainPage._CurrentPageNo = SurahAyahObj_.PageNO;
+                    mainPage._CurrentPageNoDownload = SurahAyahObj_.PageNoDownload;
+                    mainPage._CurrentSuraNo = SurahAyahObj_.Sura_ID;
+                    mainPage._CurrentAyahNo = SurahAyahObj_.Ayah_ID;
+                    mainPage._searchedType = _searchedType;
+                    mainPage._searchedStr = _searchedStr;
+                    mainPage.fillPageData(SurahAyahObj_.PageNO, SurahAyahObj_.Sura_ID, SurahAyahObj_.Ayah_ID, true);
 
                     if (metroWindow != null)
                     {
@@ -1818,7 +1818,7 @@ namespace QuranApp.Pages
                         VerticalAlignment = VerticalAlignment.Stretch,
                         VerticalContentAlignment = VerticalAlignment.Stretch
                     };
-                    frm.Navigate(Page_1);
+                    frm.Navigate(mainPage);
                     mti.Content = frm;
 
                     mti.CloseButtonEnabled = true;
@@ -1978,13 +1978,13 @@ namespace QuranApp.Pages
                 SystemFont = "pack://application:,,," + new Settings().SystemFont;
                 // Only rows already bound to dataGrid and TextBlocks already realized are updated.
                 // Rows bound later carry the font values set in their own projection.
-                System.Collections.IEnumerable glItemsGl = dataGrid.ItemsSource;
+                System.Collections.IEnumerable boundItems = dataGrid.ItemsSource;
 
-                if (glItemsGl != null)
+                if (boundItems != null)
                 {
                     try
                     {
-                        foreach (Entities.SurahAyahTemp item in glItemsGl)
+                        foreach (Entities.SurahAyahTemp item in boundItems)
                         {
 
                             item.SystemFontStyle = SystemFont;
@@ -1995,8 +1995,8 @@ namespace QuranApp.Pages
                     {
                     }
 
-                    List<TextBlock> glItems = dataGrid.FindVisualChildren<TextBlock>().Where(r => r.Name == "Grid_Ayah_Text").ToList();
-                    foreach (TextBlock item in glItems)
+                    List<TextBlock> ayahTextBlocks = dataGrid.FindVisualChildren<TextBlock>().Where(r => r.Name == "Grid_Ayah_Text").ToList();
+                    foreach (TextBlock item in ayahTextBlocks)
                     {
                         item.FontFamily = f;
                         item.FontSize = SystemFontSize;
@@ -2005,7 +2005,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 FillFontsSearch", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("AdvanceSearchPage FillFontsSearch", ex, Settings.LogTypes.ERROR);
             }
         }
         #endregion
