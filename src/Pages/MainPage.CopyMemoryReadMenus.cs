@@ -173,29 +173,29 @@ namespace QuranApp.Pages
                 Frame frame = new Frame() { HorizontalAlignment = HorizontalAlignment.Stretch, HorizontalContentAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch, VerticalContentAlignment = VerticalAlignment.Stretch };
 
                 TextPointer start = txtQuranPage.Selection.Start;
-                TextPointer linkEnd = txtQuranPage.Selection.End;
+                TextPointer end = txtQuranPage.Selection.End;
 
-                Run ssa = start.Parent as Run;
+                Run startRun = start.Parent as Run;
                 // Run tags hold "chapter##verse", for example "2##255". Index 0 is the chapter and
                 // index 1 is the verse.
-                int Sura_ID_From = int.Parse(ssa.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
-                int Ayah_ID_From = int.Parse(ssa.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
+                int Sura_ID_From = int.Parse(startRun.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
+                int Ayah_ID_From = int.Parse(startRun.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
 
-                Run ssaTo = linkEnd.Parent as Run;
+                Run endRun = end.Parent as Run;
                 int Sura_ID_To = Sura_ID_From;
                 int Ayah_ID_To = Ayah_ID_From;
                 // When the selection end is not inside a Run, its parent paragraph carries a tag
                 // in the same "chapter##verse" form.
-                if (ssaTo == null)
+                if (endRun == null)
                 {
-                    Paragraph paragraph = (Paragraph)linkEnd.Parent;
+                    Paragraph paragraph = (Paragraph)end.Parent;
                     Sura_ID_To = int.Parse(paragraph.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
                     Ayah_ID_To = int.Parse(paragraph.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
                 }
                 else
                 {
-                    Sura_ID_To = int.Parse(ssaTo.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
-                    Ayah_ID_To = int.Parse(ssaTo.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
+                    Sura_ID_To = int.Parse(endRun.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
+                    Ayah_ID_To = int.Parse(endRun.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
                 }
                 // A memory holds one sura, so a selection running into the next sura ends at the
                 // last verse of the starting one.
@@ -352,9 +352,9 @@ namespace QuranApp.Pages
 
                 TextPointer start = txtQuranPage.Selection.Start;
 
-                Run ssa = start.Parent as Run;
-                int Sura_ID_From = int.Parse(ssa.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
-                int.Parse(ssa.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
+                Run startRun = start.Parent as Run;
+                int Sura_ID_From = int.Parse(startRun.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
+                int.Parse(startRun.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
 
                 // 999 is an upper bound above any verse number, so the range runs to the end of
                 // the chapter.

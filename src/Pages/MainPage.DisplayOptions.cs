@@ -76,7 +76,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 FillFontsSearch", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage FillFontsSearch", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -118,11 +118,11 @@ namespace QuranApp.Pages
             try
             {
                 showLoader();
-                var ex = (sender as Expander);
+                var expander = (sender as Expander);
 
-                var item = ex.DataContext as CollectionViewGroup;
+                var item = expander.DataContext as CollectionViewGroup;
 
-                var gi = GeneralFunctions.FindParent<GroupItem>(ex);
+                var gi = GeneralFunctions.FindParent<GroupItem>(expander);
 
                 var es = GeneralFunctions.FindVisualChildren<GroupItem>(dataGrid);
 

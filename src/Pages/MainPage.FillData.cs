@@ -137,7 +137,7 @@ namespace QuranApp.Pages
             catch (Exception ex)
             {
                 // Any failure is logged, and the method then falls through to return 0.
-                Settings.setLog("Page1 fillData", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage fillData", ex, Settings.LogTypes.ERROR);
             }
             this.hideLoader();
             return 0;
@@ -181,10 +181,10 @@ namespace QuranApp.Pages
             {
                 // GetChild throws when the grid's template has not been applied yet, and that case
                 // is ignored too. Otherwise the new results are scrolled to the top.
-                var i = System.Windows.Media.VisualTreeHelper.GetChild(dataGrid, 0) as System.Windows.Controls.Decorator;
-                if (i != null)
+                var decorator = System.Windows.Media.VisualTreeHelper.GetChild(dataGrid, 0) as System.Windows.Controls.Decorator;
+                if (decorator != null)
                 {
-                    var scrollViewer = i.Child as System.Windows.Controls.ScrollViewer;
+                    var scrollViewer = decorator.Child as System.Windows.Controls.ScrollViewer;
                     scrollViewer.ScrollToVerticalOffset(0);
                 }
             }

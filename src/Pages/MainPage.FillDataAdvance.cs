@@ -35,7 +35,7 @@ namespace QuranApp.Pages
                     FillFontsSearch(SystemFont, SystemFontSize);
 
                     _searchedStr = searchStr;
-                    _searchedType = 10;
+                    _searchedType = (int)GeneralFunctions.PageSearchType.Advance;
                 });
                 try
                 {
@@ -85,7 +85,7 @@ namespace QuranApp.Pages
                         {
                             // The value is discarded; each item's GetSearchedColor is only
                             // evaluated here, at background priority, before the grid binds.
-                            var D = item.GetSearchedColor;
+                            var searchedColor = item.GetSearchedColor;
                             DoEvents();
                         }
 
@@ -122,7 +122,7 @@ namespace QuranApp.Pages
                     CalcLettersDuplicates();
                     CalcLettersDuplicatesSearch();
 
-                    return Convert.ToInt32(list.Count());
+                    return list.Count();
                 }
                 catch (Exception)
                 {
@@ -135,7 +135,7 @@ namespace QuranApp.Pages
             {
                 // Any failure, including a bad pattern, is logged and the method returns 0
                 // matches.
-                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage fillDataAdvance", ex, Settings.LogTypes.ERROR);
             }
             hideLoader();
             return 0;

@@ -151,7 +151,7 @@ namespace QuranApp.Pages
             catch (Exception ex)
             {
 
-                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage fillDataRasm", ex, Settings.LogTypes.ERROR);
             }
             // Reached only after an exception; the success path returns earlier.
             hideLoader();

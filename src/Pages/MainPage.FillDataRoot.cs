@@ -103,7 +103,7 @@ namespace QuranApp.Pages
                     throw;
                 }
             }
-            catch (Exception exp) { Utilities.Settings.setLog("Page1 fillDataRoot", exp, Utilities.Settings.LogTypes.ERROR); }
+            catch (Exception exp) { Utilities.Settings.setLog("MainPage fillDataRoot", exp, Utilities.Settings.LogTypes.ERROR); }
 
             // Reached only after a logged failure, so a failed search reports zero verses.
             return 0;

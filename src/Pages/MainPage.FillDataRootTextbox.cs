@@ -96,7 +96,7 @@ namespace QuranApp.Pages
             catch (Exception ex)
             {
                 // Any failure is logged and reported as 0 verses, the same as an empty result.
-                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage fillDataRootTextbox", ex, Settings.LogTypes.ERROR);
             }
             return 0;
         }

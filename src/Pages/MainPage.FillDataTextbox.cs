@@ -130,7 +130,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillData", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage fillDataTextbox", ex, Settings.LogTypes.ERROR);
             }
             // Failures are logged and 0 is returned, so a caller cannot tell an error from a
             // search with no matches.

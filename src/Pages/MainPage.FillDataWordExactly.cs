@@ -95,7 +95,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillDataRoot",ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage fillDataWordExactly",ex, Settings.LogTypes.ERROR);
             }
             // Any failure is logged and reported as zero matches.
             return 0;

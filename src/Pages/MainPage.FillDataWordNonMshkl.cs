@@ -118,7 +118,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillDataRoot", ex, LogTypes.ERROR);
+                Settings.setLog("MainPage fillDataWordNonMshkl", ex, LogTypes.ERROR);
             }
 
             // Reached only after a logged failure, since the success path returns earlier.

@@ -131,7 +131,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage fillDataWordNonMshklAlif", ex, Settings.LogTypes.ERROR);
             }
 
             // Reached only after a logged failure.

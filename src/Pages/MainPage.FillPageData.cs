@@ -200,7 +200,7 @@ namespace QuranApp.Pages
                                 string imagePath = (cmbSort.SelectedIndex == 1) ? "Download/" + list[i].Sura_Order_Download + ".png" : "Normal/" + list[i].Sura_ID + ".png";
                                 BitmapImage bmp = new BitmapImage(new Uri("pack://application:,,,/" + this.GetType().Assembly.GetName().Name + ";component/Resources/Images/SuraHeader/" + imagePath));
 
-                                InlineUIContainer ayw = new InlineUIContainer(new System.Windows.Controls.Image()
+                                InlineUIContainer headerImage = new InlineUIContainer(new System.Windows.Controls.Image()
                                 {
                                     Source = bmp,
                                     Margin = new Thickness(0, 15, 0, 10)
@@ -208,7 +208,7 @@ namespace QuranApp.Pages
                                 {
                                     Tag = list[i].Sura_ID + "##" + list[i].Ayah_ID
                                 };
-                                para.Inlines.Add(ayw);
+                                para.Inlines.Add(headerImage);
                             }
                             // The verse sign is the verse number in Arabic digits, wrapped in
                             // ornate brackets.
@@ -259,14 +259,14 @@ namespace QuranApp.Pages
                             int bCount = dbUser.BookMarks.Where(b => b.Sura_ID == CurrenSura_ID && (b.Ayah_ID == CurrenAyah_ID || (b.Ayah_ID <= CurrenAyah_ID && b.Ayah_ID_TO >= CurrenAyah_ID))).Count();
                             // Pale yellow highlight. It is applied to r and to every word run, so
                             // it shows in either rendering mode.
-                            SolidColorBrush ss = new SolidColorBrush(Color.FromArgb(255, 255, 242, 157));
+                            SolidColorBrush highlightBrush = new SolidColorBrush(Color.FromArgb(255, 255, 242, 157));
                             if (ColoredSurahId == CurrenSura_ID && ColoredAyahId == CurrenAyah_ID)
                             {
-                                r.Background = ss;
+                                r.Background = highlightBrush;
                                 selectedAyah = r;
                                 foreach (Run rr in runList)
                                 {
-                                    rr.Background = ss;
+                                    rr.Background = highlightBrush;
                                 }
                             }
 
@@ -349,7 +349,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillPageData", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage fillPageData", ex, Settings.LogTypes.ERROR);
             }
             return 0;
         }

@@ -88,7 +88,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 OpenPageSearhIrabItem", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage OpenPageSearhIrabItem", ex, Settings.LogTypes.ERROR);
                 System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", System.Windows.MessageBoxButton.OK);
             }
         }
@@ -154,7 +154,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 OpenPageSearhIrabNewTab", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage OpenPageSearhIrabNewTab", ex, Settings.LogTypes.ERROR);
                 System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", System.Windows.MessageBoxButton.OK);
             }
             finally
@@ -182,7 +182,7 @@ namespace QuranApp.Pages
 
                 // If the run has no text on one side, Split returns a single empty string, so
                 // these indexes stay in range.
-                string beforeOrAfter = before.Split(' ')[before.Split(' ').Length - 1] + after.Split(' ')[0];
+                string selectedWord = before.Split(' ')[before.Split(' ').Length - 1] + after.Split(' ')[0];
 
                 // The selection start must sit in a Run whose Tag has the form "sura##ayah", for
                 // example "2##255". A different parent, a missing tag or a non-numeric part
@@ -214,7 +214,7 @@ namespace QuranApp.Pages
                 string before = tpStart.GetTextInRun(LogicalDirection.Backward);
                 string after = tpStart.GetTextInRun(LogicalDirection.Forward);
 
-                string beforeOrAfter = before.Split(' ')[before.Split(' ').Length - 1] + after.Split(' ')[0];
+                string selectedWord = before.Split(' ')[before.Split(' ').Length - 1] + after.Split(' ')[0];
 
                 // The same Tag format applies here as in mnuePageSearhMajaz_Click. The menu item's
                 // Tag must also parse as an int ID.
@@ -294,7 +294,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 OpenPageSearhMajazItem", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage OpenPageSearhMajazItem", ex, Settings.LogTypes.ERROR);
                 System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", System.Windows.MessageBoxButton.OK);
             }
             finally
@@ -359,7 +359,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 OpenPageSearhMajazNewTab", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage OpenPageSearhMajazNewTab", ex, Settings.LogTypes.ERROR);
                 System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية", System.Windows.MessageBoxButton.OK);
             }
             finally
@@ -378,15 +378,15 @@ namespace QuranApp.Pages
             {
                 int Sura_ID_From = 0;
                 int Ayah_ID_From = 0;
-                int Ayah_Start_Index_From = 0;
+                int Word_ID_From = 0;
                 int Sura_ID_To = 0;
                 int Ayah_ID_To = 0;
-                int Ayah_Start_Index_To = 0;
+                int Word_ID_To = 0;
 
-                getSelectPageAyahWordFromTo(out Sura_ID_From, out Ayah_ID_From, out Ayah_Start_Index_From, out Sura_ID_To, out Ayah_ID_To, out Ayah_Start_Index_To);
+                getSelectPageAyahWordFromTo(out Sura_ID_From, out Ayah_ID_From, out Word_ID_From, out Sura_ID_To, out Ayah_ID_To, out Word_ID_To);
                 // When the end index is -1, the ayah at the end of the selection is dropped from
                 // the range by lowering its ID by one.
-                if (Ayah_Start_Index_To == -1)
+                if (Word_ID_To == -1)
                 {
                     Ayah_ID_To -= 1;
                 }

@@ -28,7 +28,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 txtSelectedAyah_KeyUp", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage txtSelectedAyah_KeyUp", ex, Settings.LogTypes.ERROR);
             }
             // The flag is cleared after every key release, including when the read above fails.
             isChangeSelectionTXtAyah = false;
@@ -50,7 +50,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 btnKeyboard_Click", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage btnKeyboard_Click", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -77,7 +77,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 txtSearch_GotFocus", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage txtSearch_GotFocus", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -93,7 +93,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 switchKeybooard_Unchecked", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage switchKeybooard_Unchecked", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -115,7 +115,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 switchKeybooardIcon_MouseUp", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage switchKeybooardIcon_MouseUp", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -306,7 +306,7 @@ namespace QuranApp.Pages
                         .Replace("4", "").Replace("5", "").Replace("6", "").Replace("7", "").Replace("8", "")
                         .Replace("9", "").Replace(")", "").Replace("(", "");
                 searchedStr = selectedText.Trim();
-                searchedType = 1;
+                searchedType = (int)GeneralFunctions.PageSearchType.Simple;
                 if (previewData() == 0)
                 {
                     openNoFoundDataMsg();
@@ -323,7 +323,7 @@ namespace QuranApp.Pages
             try
             {
                 searchedStr = selectedText.Trim();
-                searchedType = 10;
+                searchedType = (int)GeneralFunctions.PageSearchType.Advance;
                 if (previewData() == 0)
                 {
                     openNoFoundDataMsg();
@@ -349,12 +349,12 @@ namespace QuranApp.Pages
 
 
                 string textStart = caretPositionStart.GetTextInRun(LogicalDirection.Backward);
-                string textStart1 = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
+                string textStartForward = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
 
 
                 // This joins the fragment before the caret with the one after it to get the whole
                 // word under the caret. Backward "w1 ab" and forward "cd w3" give "abcd".
-                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStart1.Split(' ')[0];
+                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStartForward.Split(' ')[0];
                 // This is a hard cast. A caret whose parent is not a Run throws here and the
                 // handler does nothing.
                 var run = (Run)caretPositionStart.Parent;
@@ -391,7 +391,7 @@ namespace QuranApp.Pages
 
 
                 searchedStr = RootText;
-                searchedType = 2;
+                searchedType = (int)GeneralFunctions.PageSearchType.Roots;
                 if (previewData() == 0)
                 {
                     openNoFoundDataMsg();
@@ -417,10 +417,10 @@ namespace QuranApp.Pages
 
 
                 string textStart = caretPositionStart.GetTextInRun(LogicalDirection.Backward);
-                string textStart1 = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
+                string textStartForward = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
 
 
-                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStart1.Split(' ')[0];
+                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStartForward.Split(' ')[0];
                 var run = (Run)caretPositionStart.Parent;
                 int sura_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
                 int ayah_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
@@ -452,10 +452,10 @@ namespace QuranApp.Pages
 
 
                 string textStart = caretPositionStart.GetTextInRun(LogicalDirection.Backward);
-                string textStart1 = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
+                string textStartForward = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
 
 
-                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStart1.Split(' ')[0];
+                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStartForward.Split(' ')[0];
                 var run = (Run)caretPositionStart.Parent;
                 int sura_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
                 int ayah_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
@@ -490,7 +490,7 @@ namespace QuranApp.Pages
 
                 SearchPage objSearchPage = new SearchPage();
                 objSearchPage.searchedStr = RootText;
-                objSearchPage.searchedType = 3;
+                objSearchPage.searchedType = (int)Settings.SearchType.MOJAM;
                 objSearchPage.Mojam_ID = Mojam_ID;
                 objSearchPage.Mojam_Name = MojamName;
 
@@ -551,7 +551,7 @@ namespace QuranApp.Pages
 
                 SearchPage objSearchPage = new SearchPage();
                 objSearchPage.searchedStr = RootText;
-                objSearchPage.searchedType = 3;
+                objSearchPage.searchedType = (int)Settings.SearchType.MOJAM;
                 objSearchPage.Mojam_ID = Mojam_ID;
                 objSearchPage.Mojam_Name = MojamName;
 
@@ -609,38 +609,38 @@ namespace QuranApp.Pages
 
 
                 string textStart = caretPositionStart.GetTextInRun(LogicalDirection.Backward);
-                string textStart1 = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
+                string textStartForward = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
 
                 string textEnd = caretPositionEnd.GetTextInRun(LogicalDirection.Backward);
-                string textEnd1 = caretPositionEnd.GetTextInRun(LogicalDirection.Forward);
+                string textEndForward = caretPositionEnd.GetTextInRun(LogicalDirection.Forward);
 
 
-                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStart1.Split(' ')[0];
+                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStartForward.Split(' ')[0];
                 var run = (Run)caretPositionStart.Parent;
                 int sura_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
                 int ayah_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
 
-                var run1 = caretPositionEnd.Parent as Run;
+                var runEnd = caretPositionEnd.Parent as Run;
                 int sura_Id_To = sura_Id;
                 int ayah_Id_To = ayah_Id;
-                if (run1 == null)
+                if (runEnd == null)
                 {
                     // This is a hard cast. An end caret that is in neither a Run nor a Paragraph
                     // throws, and nothing opens.
-                    var para1 = (Paragraph)caretPositionEnd.Parent;
-                    sura_Id_To = int.Parse(para1.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
-                    ayah_Id_To = int.Parse(para1.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
+                    var paraEnd = (Paragraph)caretPositionEnd.Parent;
+                    sura_Id_To = int.Parse(paraEnd.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
+                    ayah_Id_To = int.Parse(paraEnd.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
                 }
                 else
                 {
-                    sura_Id_To = int.Parse(run1.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
-                    ayah_Id_To = int.Parse(run1.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
+                    sura_Id_To = int.Parse(runEnd.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
+                    ayah_Id_To = int.Parse(runEnd.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
                 }
 
                 // An empty forward text means the start of a selection is at the very end of an
                 // ayah run, so the range starts at the next ayah. At the end of ayah 5 the range
                 // starts at 6. A bare caret keeps the ayah it sits in.
-                if (textStart1.Trim() == "" && !txtQuranPage.Selection.IsEmpty)
+                if (textStartForward.Trim() == "" && !txtQuranPage.Selection.IsEmpty)
                     ayah_Id++;
                 // Likewise, a selection end at the very start of a run does not include that ayah.
                 // The range ends one ayah earlier.
@@ -728,10 +728,10 @@ namespace QuranApp.Pages
 
 
                 string textStart = caretPositionStart.GetTextInRun(LogicalDirection.Backward);
-                string textStart1 = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
+                string textStartForward = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
 
 
-                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStart1.Split(' ')[0];
+                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStartForward.Split(' ')[0];
                 var run = (Run)caretPositionStart.Parent;
                 int sura_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
                 int ayah_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);
@@ -758,10 +758,10 @@ namespace QuranApp.Pages
 
 
                 string textStart = caretPositionStart.GetTextInRun(LogicalDirection.Backward);
-                string textStart1 = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
+                string textStartForward = caretPositionStart.GetTextInRun(LogicalDirection.Forward);
 
 
-                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStart1.Split(' ')[0];
+                string word_text = textStart.Split(' ')[textStart.Split(' ').Length - 1] + textStartForward.Split(' ')[0];
                 var run = (Run)caretPositionStart.Parent;
                 int sura_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[0]);
                 int ayah_Id = int.Parse(run.Tag.ToString().Split(new string[] { "##" }, StringSplitOptions.None)[1]);

@@ -60,7 +60,7 @@ namespace QuranApp.Pages
                 {
                     query = ""
                 };
-                bool NothingFound = false;
+                bool anythingFound = false;
                 int SelecType = 0;
                 string comboType = ((ComboBoxItem)cmbSearch.SelectedItem).Tag.ToString();
                 // Maps combo tags to word lists: 3, 4, 5 use ArabicWordNMAlif (1), 1 uses Root
@@ -125,17 +125,17 @@ namespace QuranApp.Pages
                             {
                                 // Down stops at the last item; with 5 items and index 4 selected,
                                 // index 4 stays selected.
-                                var vr = blocks[Math.Min(CurrIndex + 1, blocks.Count - 1)];
-                                vr.Style = (Style)FindResource("TxtSearchSelected");
-                                vr.BringIntoView();
+                                var targetBlock = blocks[Math.Min(CurrIndex + 1, blocks.Count - 1)];
+                                targetBlock.Style = (Style)FindResource("TxtSearchSelected");
+                                targetBlock.BringIntoView();
                                 return;
                             }
                             if (e.Key == Key.Up)
                             {
                                 // Up stops at the first item.
-                                var vr = blocks[Math.Max(CurrIndex - 1, 0)];
-                                vr.Style = (Style)FindResource("TxtSearchSelected");
-                                vr.BringIntoView();
+                                var targetBlock = blocks[Math.Max(CurrIndex - 1, 0)];
+                                targetBlock.Style = (Style)FindResource("TxtSearchSelected");
+                                targetBlock.BringIntoView();
                                 return;
                             }
                         }
@@ -195,15 +195,15 @@ namespace QuranApp.Pages
                     txtSearchBorder.Visibility = Visibility.Visible;
                     txtSearchPopup.Visibility = Visibility.Visible;
                     txtSearchPopup.IsOpen = true;
-                    var ret = GetUniqueWords(SelecType);
+                    var uniqueWords = GetUniqueWords(SelecType);
                     resultStack.Children.Clear();
-                    foreach (string itm in ret.Where(r => IsSearchMatch(r, Blockquery.query)))
+                    foreach (string itm in uniqueWords.Where(r => IsSearchMatch(r, Blockquery.query)))
                     {
                         addItem(itm);
-                        NothingFound = true;
+                        anythingFound = true;
                     }
                     // Stays false when no word matched, and then the popup is closed.
-                    if (NothingFound == false)
+                    if (anythingFound == false)
                     {
                         txtSearchPopup.IsOpen = false;
                     }
@@ -343,8 +343,8 @@ namespace QuranApp.Pages
                 var metroTabItem = new MetroTabItem() { ContextMenu = window.getCloseTabMenu() };
 
                 Frame MainFrameChild = new Frame() { HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch, HorizontalContentAlignment = System.Windows.HorizontalAlignment.Stretch, VerticalAlignment = System.Windows.VerticalAlignment.Stretch, VerticalContentAlignment = System.Windows.VerticalAlignment.Stretch };
-                Page1 pageAbout = new Page1();
-                MainFrameChild.Navigate(pageAbout);
+                Page1 weightsPage = new Page1();
+                MainFrameChild.Navigate(weightsPage);
                 metroTabItem.Content = MainFrameChild;
                 metroTabItem.CloseButtonEnabled = true;
                 // Binds the close command parameter to the tab's own header, so closing passes

@@ -30,7 +30,7 @@ namespace QuranApp.Pages
             {
                 string searchStr = this.txtSearch.Text.Trim();
                 this.searchedStr = searchStr.Trim();
-                this.searchedType = 5;
+                this.searchedType = (int)GeneralFunctions.PageSearchType.SearchTextbox;
                 int canSearch = this.previewData(-1);
                 if (canSearch == 0)
                 {
@@ -55,7 +55,7 @@ namespace QuranApp.Pages
             {
                 string searchStr = this.txtSearch.Text.Trim();
                 this.searchedStr = searchStr.Trim();
-                this.searchedType = 6;
+                this.searchedType = (int)GeneralFunctions.PageSearchType.SearchRootTextbox;
                 int canSearch = this.previewData(-1);
                 if (canSearch == 0)
                 {

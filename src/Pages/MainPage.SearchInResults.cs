@@ -172,7 +172,7 @@ namespace QuranApp.Pages
                     }
                 }
                 catch (Exception ex)    {
-                    Settings.setLog("SearchPage btnSearchSearch_Click", ex, Settings.LogTypes.ERROR);
+                    Settings.setLog("MainPage btnSearchSearch_Click", ex, Settings.LogTypes.ERROR);
                     MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "خطأ!", MessageBoxButton.OK);
                     return;
                 }

@@ -170,10 +170,10 @@ namespace QuranApp.Pages
 
                 for (int i = 0; i < objSurahAyah.Count; i++)
                 {
-                    SurahAyahTemp obj = objSurahAyah[i];
+                    SurahAyahTemp ayah = objSurahAyah[i];
                     // A header is written on every change of Sura_ID. If a chapter's rows are not
                     // adjacent in the list, it gets a header each time they appear again.
-                    if (CurrentSurah != obj.Sura_ID)
+                    if (CurrentSurah != ayah.Sura_ID)
                     {
                         string newLineStr = Environment.NewLine + Environment.NewLine;
                         // CurrentSurah starts at 0, so the first chapter header gets no leading
@@ -183,19 +183,19 @@ namespace QuranApp.Pages
                         // When the sort box text is "1", the header shows the download order
                         // number instead of Sura_ID.
                         CopyToClipboard += String.Format("{5}سورة رقم ({0})  {1}{4}",
-                                                (CurrenSortSearch.Text == "1") ? obj.Sura_Order_Download : obj.Sura_ID,
-                                                obj.Sura_Name_Ar,
-                                                objSurahAyah.Count(r => r.Sura_ID == obj.Sura_ID),
-                                                obj.Sura_Place_Download,
+                                                (CurrenSortSearch.Text == "1") ? ayah.Sura_Order_Download : ayah.Sura_ID,
+                                                ayah.Sura_Name_Ar,
+                                                objSurahAyah.Count(r => r.Sura_ID == ayah.Sura_ID),
+                                                ayah.Sura_Place_Download,
                                                 Environment.NewLine,
                                                 newLineStr
                                                 );
-                        CurrentSurah = obj.Sura_ID;
+                        CurrentSurah = ayah.Sura_ID;
                     }
                     CopyToClipboard += String.Format(" اية رقم ({0}): {2}{3}",
-                                obj.Ayah_ID,
-                                obj.Ayah_Words_Count,
-                                obj.Ayah_Text,
+                                ayah.Ayah_ID,
+                                ayah.Ayah_Words_Count,
+                                ayah.Ayah_Text,
                                 Environment.NewLine
                                 );
 
@@ -414,7 +414,7 @@ namespace QuranApp.Pages
             {
                 // Only failures outside the inner try blocks reach this log; per-row and
                 // per-letter failures are silent.
-                Settings.setLog("Page1 CalcLettersDuplicatesSearch", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage CalcLettersDuplicatesSearch", ex, Settings.LogTypes.ERROR);
             }
         }
 
@@ -428,61 +428,61 @@ namespace QuranApp.Pages
 
             // A result greater than zero reveals the grid and footer. An unmatched search type
             // leaves it at 0, and nothing is filled.
-            int IsDataEmpty = 0;
+            int resultCount = 0;
             string CurrentSearchText = "";
 
             if (this._searchedType == (int)GeneralFunctions.PageSearchType.Simple)
             {
-                IsDataEmpty = fillData();
+                resultCount = fillData();
                 CurrentSearchText = " (بحث جزئي)";
             }
             else if (this._searchedType == (int)GeneralFunctions.PageSearchType.Roots)
             {
-                IsDataEmpty = fillDataRoot();
+                resultCount = fillDataRoot();
                 CurrentSearchText = " (بحث الجذور)";
             }
             else if (this._searchedType == (int)GeneralFunctions.PageSearchType.SearchTextbox)
             {
-                IsDataEmpty = fillDataTextbox();
+                resultCount = fillDataTextbox();
 
                 CurrentSearchText = " (بحث)";
             }
             else if (this._searchedType == (int)GeneralFunctions.PageSearchType.SearchRootTextbox)
             {
-                IsDataEmpty = fillDataRootTextbox();
+                resultCount = fillDataRootTextbox();
                 CurrentSearchText = " (بحث عن الجذور)";
             }
             else if (this._searchedType == (int)GeneralFunctions.PageSearchType.WordExactly)
             {
-                IsDataEmpty = fillDataWordExactly();
+                resultCount = fillDataWordExactly();
                 CurrentSearchText = " (بحث كلمة مطابق)";
             }
             else if (this._searchedType == (int)GeneralFunctions.PageSearchType.WordNonMshkl)
             {
-                IsDataEmpty = fillDataWordNonMshkl();
+                resultCount = fillDataWordNonMshkl();
                 CurrentSearchText = " (بحث كلمة بدون تشكيل)";
             }
             else if (this._searchedType == (int)GeneralFunctions.PageSearchType.WordNonMshklAlif)
             {
-                IsDataEmpty = fillDataWordNonMshklAlif();
+                resultCount = fillDataWordNonMshklAlif();
                 CurrentSearchText = " (بحث كلمة بدون تشكيل الألف)";
             }
             else if (this._searchedType == (int)GeneralFunctions.PageSearchType.Advance)
             {
-                IsDataEmpty = fillDataAdvance();
+                resultCount = fillDataAdvance();
                 CurrentSearchText = " (بحث متقدم)";
             }
             else if (this._searchedType == (int)GeneralFunctions.PageSearchType.RasmSearch)
             {
                 IsRasmGridActive = true;
-                IsDataEmpty = fillDataRasm(OccID);
+                resultCount = fillDataRasm(OccID);
                 CurrentSearchText = " (بحث الرسم القرآني)";
             }
 
             lblSearchedText.Content = this.searchedStr + CurrentSearchText;
             // Panels are only ever made visible here and never hidden, so a zero result keeps
             // whatever visibility they already had.
-            if (IsDataEmpty > 0)
+            if (resultCount > 0)
             {
                 GridSearch.Visibility = Visibility.Visible;
                 stackPnlFooter.Visibility = Visibility.Visible;
@@ -490,7 +490,7 @@ namespace QuranApp.Pages
 
             hideLoader();
 
-            return IsDataEmpty;
+            return resultCount;
         }
 
         private void enableGridActive(bool hideAll)

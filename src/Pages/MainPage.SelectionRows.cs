@@ -34,7 +34,7 @@ namespace QuranApp.Pages
 				// With no selected rows this throws, and the method ends in the catch below.
 				SurahAyahTemp SurahAyahObj = (SurahAyahTemp)dataGrid.SelectedItems[0];
 
-				if (_searchedType == 1)
+				if (_searchedType == (int)GeneralFunctions.PageSearchType.Simple)
 				{
 					#region
 					List<int> lstStart = new List<int>();
@@ -121,7 +121,7 @@ namespace QuranApp.Pages
 					txtSelectedAyah.Document.Blocks.Add(pSelection);
 					#endregion
 				}
-				else if (_searchedType == 2)
+				else if (_searchedType == (int)GeneralFunctions.PageSearchType.Roots)
 				{
 					#region
 					Paragraph pSelection = new Paragraph();
@@ -183,7 +183,7 @@ namespace QuranApp.Pages
 			}
 			catch (Exception ex)
 			{
-				setLog("Page1 fillSelectionRows", ex, LogTypes.ERROR);
+				setLog("MainPage fillSelectionRows", ex, LogTypes.ERROR);
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace QuranApp.Pages
 			}
 			catch (Exception ex)
 			{
-			  setLog("Page1 dataGrid_MouseUp", ex, LogTypes.ERROR);
+			  setLog("MainPage dataGrid_MouseUp", ex, LogTypes.ERROR);
 			}
 			// The flag is cleared even when the recount throws, so a release with no new selection
 			// does not recount.
@@ -223,7 +223,7 @@ namespace QuranApp.Pages
 			}
 			catch (Exception ex)
 			{
-				 setLog("Page1 dataGrid_MouseUp", ex, LogTypes.ERROR);
+				 setLog("MainPage dataGrid_KeyUp", ex, LogTypes.ERROR);
 			}
 			isChangeSelectionGrid = false;
 		}

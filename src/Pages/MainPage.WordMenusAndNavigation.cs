@@ -47,7 +47,7 @@ namespace QuranApp.Pages
                             && (r.Sura_ID < sura_Id_To || (r.Sura_ID == sura_Id_To && r.Ayah_ID <= ayah_Id_To))).OrderBy(r => r.Sura_ID).ThenBy(r => r.Ayah_ID).ToList();
 
                 // Setting 3 holds the chosen reader's ID as text, and int.Parse reads it here.
-                TableSettings readersSettingObj = Settings.getSettingByID(3);//read the offline downloaded or online reader
+                TableSettings readersSettingObj = Settings.getSettingByID((int)SettingsList.readerVoice);//read the offline downloaded or online reader
 
                 readers readerObj = new ReadersPage().GetReadersList().Where(r => r.ID == int.Parse(readersSettingObj.Value)).DefaultIfEmpty().FirstOrDefault();
 
@@ -100,11 +100,11 @@ namespace QuranApp.Pages
 
                 // Text of the run before and after the selection start.
                 var startText = s.GetTextInRun(LogicalDirection.Backward);
-                var EndText = s.GetTextInRun(LogicalDirection.Forward);
+                var startTextForward = s.GetTextInRun(LogicalDirection.Forward);
                 // Takes the last space-separated piece before the caret and the first piece after
                 // it, which gives the whole word around the caret. For example, "قل هو ال" before
                 // and "له" after give "ال" + "له" = "الله".
-                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + EndText.Split(' ')[0];
+                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + startTextForward.Split(' ')[0];
 
                 Run objItem = (Run)s.Parent;
 
@@ -163,8 +163,8 @@ namespace QuranApp.Pages
                 var en = txtQuranPage.Selection.End;
 
                 var startText = s.GetTextInRun(LogicalDirection.Backward);
-                var EndText = s.GetTextInRun(LogicalDirection.Forward);
-                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + EndText.Split(' ')[0];
+                var startTextForward = s.GetTextInRun(LogicalDirection.Forward);
+                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + startTextForward.Split(' ')[0];
 
                 Run objItem = (Run)s.Parent;
 
@@ -206,8 +206,8 @@ namespace QuranApp.Pages
                 var en = txtQuranPage.Selection.End;
 
                 var startText = s.GetTextInRun(LogicalDirection.Backward);
-                var EndText = s.GetTextInRun(LogicalDirection.Forward);
-                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + EndText.Split(' ')[0];
+                var startTextForward = s.GetTextInRun(LogicalDirection.Forward);
+                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + startTextForward.Split(' ')[0];
 
                 Run objItem = (Run)s.Parent;
 
@@ -258,8 +258,8 @@ namespace QuranApp.Pages
                 var en = txtQuranPage.Selection.End;
 
                 var startText = s.GetTextInRun(LogicalDirection.Backward);
-                var EndText = s.GetTextInRun(LogicalDirection.Forward);
-                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + EndText.Split(' ')[0];
+                var startTextForward = s.GetTextInRun(LogicalDirection.Forward);
+                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + startTextForward.Split(' ')[0];
 
                 Run start_objItem = (Run)s.Parent;
 
@@ -359,8 +359,8 @@ namespace QuranApp.Pages
                 var en = txtQuranPage.Selection.End;
 
                 var startText = s.GetTextInRun(LogicalDirection.Backward);
-                var EndText = s.GetTextInRun(LogicalDirection.Forward);
-                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + EndText.Split(' ')[0];
+                var startTextForward = s.GetTextInRun(LogicalDirection.Forward);
+                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + startTextForward.Split(' ')[0];
 
                 Run start_objItem = (Run)s.Parent;
 
@@ -760,8 +760,8 @@ namespace QuranApp.Pages
                 var en = txtQuranPage.Selection.End;
 
                 var startText = s.GetTextInRun(LogicalDirection.Backward);
-                var EndText = s.GetTextInRun(LogicalDirection.Forward);
-                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + EndText.Split(' ')[0];
+                var startTextForward = s.GetTextInRun(LogicalDirection.Forward);
+                string selectedWord = startText.Split(' ')[startText.Split(' ').Length - 1] + startTextForward.Split(' ')[0];
 
 
 
@@ -878,14 +878,14 @@ namespace QuranApp.Pages
                 {
                     CloseWaveOut("");
                 }
-                catch (Exception setLogTryEx1)
+                catch (Exception ex)
                 {
-                    Settings.setLog("Page1 btnPageStopSound_Click", setLogTryEx1, Settings.LogTypes.ERROR);
+                    Settings.setLog("MainPage btnPageStopSound_Click", ex, Settings.LogTypes.ERROR);
                 }
             }
-            catch (Exception setLogEx)
+            catch (Exception ex)
             {
-                Settings.setLog("Page1 btnPageStopSound_Click", setLogEx, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage btnPageStopSound_Click", ex, Settings.LogTypes.ERROR);
             }
 
         }

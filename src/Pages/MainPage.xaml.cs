@@ -140,7 +140,7 @@ namespace QuranApp.Pages
                         }
                         catch (Exception ex)
                         {
-                            Settings.setLog("Page1 MainGrid_Loaded", ex, Settings.LogTypes.ERROR);
+                            Settings.setLog("MainPage workerOnLoad_DoWork", ex, Settings.LogTypes.ERROR);
                             getMainWindow().showLoader(false);
                             System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية"
                                     , System.Windows.MessageBoxButton.OK);
@@ -164,7 +164,7 @@ namespace QuranApp.Pages
                     System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية"
                             , System.Windows.MessageBoxButton.OK);
                     getMainWindow().showLoader(false);
-                    Settings.setLog("Page1 MainGrid_Loaded", ex, Settings.LogTypes.ERROR);
+                    Settings.setLog("MainPage workerOnLoad_DoWork", ex, Settings.LogTypes.ERROR);
                 }
             }
             catch (Exception ex) {}
@@ -235,8 +235,7 @@ namespace QuranApp.Pages
         /// </summary>
         private MainWindow getMainWindow()
         {
-            DependencyObject parent = GeneralFunctions.FindParent<MetroWindow>(this);
-            return (MainWindow)parent;
+            return (MainWindow)GeneralFunctions.FindParent<MetroWindow>(this);
         }
         #region "Rasm"
         private void runRasm_MouseDown(object sender, MouseButtonEventArgs e)
@@ -263,7 +262,7 @@ namespace QuranApp.Pages
                     myframe.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                     myframe.VerticalContentAlignment = System.Windows.VerticalAlignment.Stretch;
                     this.searchedStr = rs.ArabicWord;
-                    this.searchedType = 11;
+                    this.searchedType = (int)GeneralFunctions.PageSearchType.RasmSearch;
                     // A zero result shows the not-found message and leaves the event unhandled.
                     if (previewData(rs.OccID) == 0)
                     {
@@ -304,14 +303,14 @@ namespace QuranApp.Pages
                 {
                     try
                     {
-                        foreach (Inline run in ((Paragraph)block).Inlines)
+                        foreach (Inline inline in ((Paragraph)block).Inlines)
                         {
                             try
                             {
-                                Run run2 = (Run)run;
-                                if ((run2.Tag + "##").StartsWith(SuraID + "##" + AyahID + "##"))
+                                Run run = (Run)inline;
+                                if ((run.Tag + "##").StartsWith(SuraID + "##" + AyahID + "##"))
                                 {
-                                    selected = run2;
+                                    selected = run;
                                     Keyboard.Focus(txtQuranPage);
                                     DoEvents();
                                     selected.BringIntoView();
@@ -386,10 +385,9 @@ namespace QuranApp.Pages
                 myframe.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                 myframe.VerticalContentAlignment = System.Windows.VerticalAlignment.Stretch;
 
-                string stringToBeSavedToClipboard = SearchText.Trim();
-                searchedStr = stringToBeSavedToClipboard.Trim();
+                searchedStr = SearchText.Trim();
                 // Pasted text is searched as type 5 with previewData(-1).
-                searchedType = 5;
+                searchedType = (int)GeneralFunctions.PageSearchType.SearchTextbox;
                 if (previewData(-1) == 0) openNoFoundDataMsg(0);
             }
             catch (Exception ex) { }
@@ -420,7 +418,7 @@ namespace QuranApp.Pages
                 catch (Exception exx)
                 {
                     await controller.CloseAsync();
-                    Settings.setLog("Page1 btnSearchReset_Click", exx, Settings.LogTypes.ERROR);
+                    Settings.setLog("MainPage btnSearchReset_Click", exx, Settings.LogTypes.ERROR);
                 }
                 
             }
@@ -435,7 +433,7 @@ namespace QuranApp.Pages
                 ;
                 System.Windows.MessageBox.Show("نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", "تنبية"
                         , System.Windows.MessageBoxButton.OK);
-                Settings.setLog("Page1 btnSearchReset_Click", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage btnSearchReset_Click", ex, Settings.LogTypes.ERROR);
             }
          
         }
@@ -481,7 +479,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 btnSearchLetterWeight_Click", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage btnSearchLetterWeight_Click", ex, Settings.LogTypes.ERROR);
             }
         }
         public void FillFonts(string SystemFont = "", double SystemFontSize = 0)
@@ -500,7 +498,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 FillFonts", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage FillFonts", ex, Settings.LogTypes.ERROR);
             }
         }
         #region "SoundPlayer"
@@ -518,12 +516,12 @@ namespace QuranApp.Pages
                 }
                 catch (Exception ex)
                 {
-                    Settings.setLog("Page1 btnStopSound_Click", ex, Settings.LogTypes.ERROR);
+                    Settings.setLog("MainPage btnStopSound_Click", ex, Settings.LogTypes.ERROR);
                 }
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 btnStopSound_Click", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage btnStopSound_Click", ex, Settings.LogTypes.ERROR);
             }
         }
         private void btnPlaySound_Click(object sender, RoutedEventArgs e)
@@ -533,10 +531,10 @@ namespace QuranApp.Pages
                 bool isHeaderGroup = false;
                 // In a normal row the DataContext is the verse; in a group header it is a
                 // CollectionViewGroup, and its first item stands for the whole sura.
-                SurahAyahTemp obj= (sender as FrameworkElement).DataContext as SurahAyahTemp;
-                if (obj == null)
+                SurahAyahTemp verse= (sender as FrameworkElement).DataContext as SurahAyahTemp;
+                if (verse == null)
                 {
-                    obj = ((sender as FrameworkElement).DataContext as CollectionViewGroup).Items[0] as SurahAyahTemp;
+                    verse = ((sender as FrameworkElement).DataContext as CollectionViewGroup).Items[0] as SurahAyahTemp;
                     isHeaderGroup = true;
                 }
 
@@ -545,16 +543,16 @@ namespace QuranApp.Pages
                 var AssemblyLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // One mp3 per sura, named by its three-digit number, so sura 2 plays
                 // Sounds\01\002.mp3 under the base directory.
-                var SoundPath = AppDomain.CurrentDomain.BaseDirectory + "Sounds\\" + "01" + "\\" + obj.Sura_ID.ToString("000") + ".mp3";
+                var SoundPath = AppDomain.CurrentDomain.BaseDirectory + "Sounds\\" + "01" + "\\" + verse.Sura_ID.ToString("000") + ".mp3";
                 Settings.setLog("sound path: " + SoundPath, null, Settings.LogTypes.INFO);
-                ayahIdReaded = (int)obj.Ayah_ID;
-                SuraIdReaded = (int)obj.Sura_ID;
+                ayahIdReaded = (int)verse.Ayah_ID;
+                SuraIdReaded = (int)verse.Sura_ID;
                 var isFileExists = File.Exists(SoundPath);
 
                 // For a verse, the first two timing rows from that ayah on give the start and end
                 // times; for a header, the rows for ayah 1 and ayah 999 are used, in that order.
-                var timings = db.timings_.Where(r => (r.sura == obj.Sura_ID && r.ayah >= obj.Ayah_ID && isHeaderGroup==false) 
-                || (r.sura == obj.Sura_ID && (r.ayah== 1 || r.ayah == 999) && isHeaderGroup == true))
+                var timings = db.timings_.Where(r => (r.sura == verse.Sura_ID && r.ayah >= verse.Ayah_ID && isHeaderGroup==false) 
+                || (r.sura == verse.Sura_ID && (r.ayah== 1 || r.ayah == 999) && isHeaderGroup == true))
                     .OrderBy(r => r.ayah).Take(2).ToList();
                 Button btnPlaySound = (Button)sender;
 
@@ -574,7 +572,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 btnPlaySound_Click", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage btnPlaySound_Click", ex, Settings.LogTypes.ERROR);
             }
         }
         public int EndSound(string input)
@@ -590,7 +588,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 EndSound", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage EndSound", ex, Settings.LogTypes.ERROR);
             }
             return 1;
         }
@@ -614,7 +612,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 CloseWaveOut", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MainPage CloseWaveOut", ex, Settings.LogTypes.ERROR);
             }
         }
         #endregion
