@@ -241,8 +241,8 @@ namespace QuranApp.Pages
             try
             {
                 // Runs on every focus; any failure to switch the touch keyboard is ignored.
-                var framProvider = new TouchKeyboardProvider();
-                framProvider.ChangeLanguageToArabic();
+                var keyboardProvider = new TouchKeyboardProvider();
+                keyboardProvider.ChangeLanguageToArabic();
             }
             catch
             {

@@ -91,7 +91,7 @@ namespace QuranApp.Pages
             catch (Exception ex)
             {
                 // On failure the grid keeps whatever list it showed before.
-                Settings.setLog("Page1 fillBookmarks", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("BookmarksGridPage FillBookmarks", ex, Settings.LogTypes.ERROR);
             }
         }
         private void btnDeleteBookMark_Click(object sender, RoutedEventArgs e)
@@ -101,8 +101,8 @@ namespace QuranApp.Pages
                 // The bookmark ID is read back from the hidden TextBlock in the clicked row; a
                 // non-numeric value makes int.Parse throw into the outer catch.
                 var row = GeneralFunctions.FindParent<DataGridRow>((Button)sender);
-                TextBlock modeTextBlock = TreeHelper.FindChild<TextBlock>(row, "txtBookMarksId");
-                int BookMarksId = int.Parse(modeTextBlock.Text);
+                TextBlock bookMarksIdText = TreeHelper.FindChild<TextBlock>(row, "txtBookMarksId");
+                int BookMarksId = int.Parse(bookMarksIdText.Text);
                 MainWindow mainWindow = null;
                 foreach (Window window in Application.Current.Windows)
                 {
@@ -227,8 +227,8 @@ namespace QuranApp.Pages
             try
             {
                 var row = GeneralFunctions.FindParent<DataGridRow>((Button)sender);
-                TextBlock modeTextBlock = TreeHelper.FindChild<TextBlock>(row, "txtBookMarksId");
-                int BookMarksId = int.Parse(modeTextBlock.Text);
+                TextBlock bookMarksIdText = TreeHelper.FindChild<TextBlock>(row, "txtBookMarksId");
+                int BookMarksId = int.Parse(bookMarksIdText.Text);
                 BookMarks bookObj = dbUser.BookMarks.Where(r => r.ID == BookMarksId).FirstOrDefault();
                 Ayah ayahObj = db.Ayahs.Where(r => r.Ayah_ID == bookObj.Ayah_ID && r.Sura_ID == bookObj.Sura_ID).FirstOrDefault();
 

@@ -80,7 +80,7 @@ namespace QuranApp.Pages
             catch (Exception ex)
             {
                 // On failure the grid keeps whatever it showed before.
-                Settings.setLog("Page1 fillMemories", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("MemoriesGridPage fillMemories", ex, Settings.LogTypes.ERROR);
             }
         }
         private void btnDeleteMemory_Click(object sender, RoutedEventArgs e)
@@ -115,10 +115,10 @@ namespace QuranApp.Pages
                     VerticalAlignment = VerticalAlignment.Stretch,
                     VerticalContentAlignment = VerticalAlignment.Stretch
                 };
-                MemoryPage ele = new MemoryPage();
-                ele.ID = lMemoryId;
-                ele.PreviewEditMode();
-                frame.Navigate(ele);
+                MemoryPage memoryPage = new MemoryPage();
+                memoryPage.ID = lMemoryId;
+                memoryPage.PreviewEditMode();
+                frame.Navigate(memoryPage);
                 // Only one pop-up is kept open at a time.
                 if (metroWindow != null) metroWindow.Close();
                 metroWindow = new MetroWindow()
@@ -149,9 +149,9 @@ namespace QuranApp.Pages
                     try
                     {
                         fillMemories();
-                        if (ele.isChangedData)
+                        if (memoryPage.isChangedData)
                         {
-                            isChangedData = ele.isChangedData;
+                            isChangedData = memoryPage.isChangedData;
                         }
                     }
                     catch (Exception)

@@ -120,7 +120,7 @@ namespace QuranApp.Pages
 				{
 					context.Memories.Add(newMemo);
 					context.SaveChanges();
-					int barcode_id = newMemo.ID;
+					int memoryId = newMemo.ID;
 				}
 
 				BtnSave.Visibility = Visibility.Collapsed;

@@ -78,15 +78,15 @@ namespace QuranApp.Pages
                             var Word_ID = Convert.ToInt64(row[i, 3].Text);
                             // Each row gets its own context and its own SaveChanges, so one
                             // failing row never rolls back rows already saved.
-                            using (var db2 = new sqliteDBModel())
+                            using (var db = new sqliteDBModel())
                             {
                                
-                                ayah_Word = db2.Ayah_Words.Where(r => r.Sura_ID == SuraId && r.Ayah_ID == Ayah_ID && r.Word_ID == Word_ID).FirstOrDefault();
+                                ayah_Word = db.Ayah_Words.Where(r => r.Sura_ID == SuraId && r.Ayah_ID == Ayah_ID && r.Word_ID == Word_ID).FirstOrDefault();
                                 // If no word matches the three keys, FirstOrDefault yields null
                                 // and this line throws. Only column 7 is copied.
                                 ayah_Word.ArabicWordNM = row[i, 7].Text;
-                                db2.Entry(ayah_Word).State = System.Data.Entity.EntityState.Modified;
-                                db2.SaveChanges();
+                                db.Entry(ayah_Word).State = System.Data.Entity.EntityState.Modified;
+                                db.SaveChanges();
                             }
                         }
 
@@ -136,14 +136,14 @@ namespace QuranApp.Pages
                             // Corpus rows need a fourth key, the sub-word number from column D,
                             // read as Int32.
                             var Sub_Word_ID = Convert.ToInt32(row[i, 4].Text);
-                            using (var db2 = new sqliteDBModel())
+                            using (var db = new sqliteDBModel())
                             {
                                
                                
-                                    corpus = db2.CorpusSet.Where(r => r.Sura_ID == SuraId && r.Ayah_ID == Ayah_ID && r.Word_ID == Word_ID && r.Sub_Word_ID == Sub_Word_ID).FirstOrDefault();
+                                    corpus = db.CorpusSet.Where(r => r.Sura_ID == SuraId && r.Ayah_ID == Ayah_ID && r.Word_ID == Word_ID && r.Sub_Word_ID == Sub_Word_ID).FirstOrDefault();
                                     corpus.FORMNM = row[i, 7].Text;
-                                    db2.Entry(corpus).State = System.Data.Entity.EntityState.Modified;
-                                    db2.SaveChanges();
+                                    db.Entry(corpus).State = System.Data.Entity.EntityState.Modified;
+                                    db.SaveChanges();
                                 
                                 
                             }

@@ -71,12 +71,12 @@ namespace QuranApp.Pages
                 lblLettersWeightCount.Content = 0;
                 lblLettersWeightCount19.Content = 0;
 
-                var Settings =
+                var dialogSettings =
                     new MetroDialogSettings {NegativeButtonText = "إلغاء", AnimateShow = false, AnimateHide = false};
                 var controller =
                     await
                         DialogManager.ShowProgressAsync(this.TryFindParent<MetroWindow>(), "الرجاء الإنتظار ...",
-                            "يتم إحضار البيانات!", false, settings: Settings);
+                            "يتم إحضار البيانات!", false, settings: dialogSettings);
                 controller.SetIndeterminate();
                 try
                 {
@@ -102,8 +102,6 @@ namespace QuranApp.Pages
                     DialogManager.ShowMessageAsync(this.TryFindParent<MetroWindow>(), "خطأ!",
                         "نرجو المعدرة! لقد حصل خطأ ما،يرجى المحاولة مرة اخرى!", MessageDialogStyle.Affirmative,
                         mySettings);
-                // The local named Settings belongs to the try block and is out of scope here, so
-                // this resolves to the Settings class.
                 Settings.setLog("Page1 MainGrid_Loaded", ex, Settings.LogTypes.ERROR);
             }
         }
@@ -275,12 +273,12 @@ namespace QuranApp.Pages
                 lblLettersWeightCount.Content = 0;
                 lblLettersWeightCount19.Content = 0;
 
-                var Settings =
+                var dialogSettings =
                     new MetroDialogSettings {NegativeButtonText = "إلغاء", AnimateShow = false, AnimateHide = false};
                 var controller =
                     await
                         DialogManager.ShowProgressAsync(this.TryFindParent<MetroWindow>(), "الرجاء الإنتظار ...",
-                            "يتم إحضار البيانات!", false, settings: Settings);
+                            "يتم إحضار البيانات!", false, settings: dialogSettings);
                 controller.SetIndeterminate();
                 try
                 {
@@ -712,7 +710,7 @@ namespace QuranApp.Pages
                 }
 
                 // With no selected row this indexing throws, and the outer catch logs it.
-                var ayah2 = (SurahAyahTemp)dataGrid.SelectedItems[0];
+                var firstAyah = (SurahAyahTemp)dataGrid.SelectedItems[0];
                 if (this._searchedType == 1)
                 {
                     #region Search in Ayahs
@@ -860,7 +858,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 dataGrid_MouseUp", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("Page1 dataGrid_KeyUp", ex, Settings.LogTypes.ERROR);
             }
             isChangeSelectionGrid = false;
         }
@@ -889,13 +887,13 @@ namespace QuranApp.Pages
 
                 // Newlines become spaces and each double space is collapsed once before splitting,
                 // so "a b\r\nc" counts 3 words. An empty text still yields 1.
-                lblWordsCount.Content = ayahsTExt.Replace(Environment.NewLine.ToString(), " ")
+                lblWordsCount.Content = ayahsTExt.Replace(Environment.NewLine, " ")
                     .Replace("  ", " ")
                     .Split(' ').Length;
 
                 // Duplicates is incremented per occurrence on the entries of this list, and the
                 // weight shown is the sum of their TotalWeight.
-                var l = LettersWeight.getLettersWeight();
+                var letterWeights = LettersWeight.getLettersWeight();
                 try
                 {
                     // Only the characters kept by getArabicCharsOnly remain. Then every hamza
@@ -919,12 +917,12 @@ namespace QuranApp.Pages
                             {
                                 // First throws for a character that is not in the list, and the
                                 // catch skips that character.
-                                var obj =
-                                    l.Where(R => R.Letter == ayahsTExt[i].ToString())
+                                var letterWeight =
+                                    letterWeights.Where(R => R.Letter == ayahsTExt[i].ToString())
                                         .First();
-                                if (obj != null)
+                                if (letterWeight != null)
                                 {
-                                    obj.Duplicates++;
+                                    letterWeight.Duplicates++;
                                 }
                             }
                             catch (Exception)
@@ -932,7 +930,7 @@ namespace QuranApp.Pages
                                 //Not Letter
                             }
                         }
-                        var totalWeight = l.Sum(r => r.TotalWeight);
+                        var totalWeight = letterWeights.Sum(r => r.TotalWeight);
                         lblLettersWeightCount.Content = totalWeight;
                         lblLettersWeightCount19.Content = (totalWeight / 19) + (totalWeight % 19 > 0 ? " + " + (totalWeight % 19) : "");
                     }

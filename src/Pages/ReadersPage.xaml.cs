@@ -90,7 +90,7 @@ namespace QuranApp.Pages
 
                 // Setting 3 holds the chosen reader's ID as a string, and it is read once for the
                 // whole list.
-                TableSettings model = Settings.getSettingByID(3);
+                TableSettings model = Settings.getSettingByID((int)SettingsList.readerVoice);
 
                 // 1
                 list.Add(new readers
@@ -253,11 +253,11 @@ namespace QuranApp.Pages
             var Type = 0;
             try
             {
-                bool isSelectedInt = this.getIsSelected(ID);
+                bool isSelected = this.getIsSelected(ID);
 
                 bool IsEmpty = this.IsDirectoryEmpty(path);
 
-                if (isSelectedInt)
+                if (isSelected)
                 {
                     Type = 2;
                 }
@@ -336,7 +336,7 @@ namespace QuranApp.Pages
                 // setting 3.
                 if (this.SelectedID == 0)
                 {
-                    TableSettings readersSettingObj = Settings.getSettingByID(3);
+                    TableSettings readersSettingObj = Settings.getSettingByID((int)SettingsList.readerVoice);
 
                     this.SelectedID = int.Parse(readersSettingObj.Value);
                 }
@@ -426,7 +426,7 @@ namespace QuranApp.Pages
 
             // This entity has only ID and Value set. Marking it Modified issues an update of row 3
             // without loading it first, and every mapped column is written from this object.
-            TableSettings readersSettingObj = new TableSettings() { ID = 3, Value = readerIdText.Text.ToString() };
+            TableSettings readersSettingObj = new TableSettings() { ID = (int)SettingsList.readerVoice, Value = readerIdText.Text.ToString() };
 
             // save new value
             using (var db = new sqliteDBModel("DataDirectoryUser"))
@@ -659,7 +659,7 @@ namespace QuranApp.Pages
                     e.Cancel = false;
                     return;
                 }
-                ((Window)TreeHelper.TryFindParent<MetroWindow>(this)).WindowState = WindowState.Minimized;
+                TreeHelper.TryFindParent<MetroWindow>(this).WindowState = WindowState.Minimized;
             }
             catch (Exception)
             {

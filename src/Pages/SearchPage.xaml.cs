@@ -106,45 +106,45 @@ namespace QuranApp.Pages
                     string tmp_Mojam_ID = "";
                     for (int i = 0; i < mojamApi.Count; i++)
                     {
-                        MojamApi mojamApi1 = mojamApi[i];
+                        MojamApi entry = mojamApi[i];
                         string VersePattern = Environment.NewLine;
                         //تغير المعجم
-                        if (mojamApi1.Mojam_ID != tmp_Mojam_ID)
+                        if (entry.Mojam_ID != tmp_Mojam_ID)
                         {
                             // The first heading has no leading blank line; later headings are
                             // separated from the text above.
                             if (tmp_Mojam_ID != "")
                             {
-                                txtMojam.Inlines.Add(new Run(Environment.NewLine + "* " + mojamApi1.Mojam_Name + Environment.NewLine)
+                                txtMojam.Inlines.Add(new Run(Environment.NewLine + "* " + entry.Mojam_Name + Environment.NewLine)
                                 {
                                     FontSize = 28,
                                     FontWeight = FontWeights.Bold
                                 });
-                                Mojam_Text += Environment.NewLine + "* " + mojamApi1.Mojam_Name + Environment.NewLine;
+                                Mojam_Text += Environment.NewLine + "* " + entry.Mojam_Name + Environment.NewLine;
                             }
                             else
                             {
-                                txtMojam.Inlines.Add(new Run("* " + mojamApi1.Mojam_Name + Environment.NewLine)
+                                txtMojam.Inlines.Add(new Run("* " + entry.Mojam_Name + Environment.NewLine)
                                 {
                                     FontSize = 28,
                                     FontWeight = FontWeights.Bold
                                 });
-                                Mojam_Text += "* " + mojamApi1.Mojam_Name + Environment.NewLine;
+                                Mojam_Text += "* " + entry.Mojam_Name + Environment.NewLine;
                             }
                         }
 
                         // One header is added per entry, not per dictionary, so Mojam_Text_Header
                         // stays index-aligned with Mojam_Text_Body. The search worker depends on
                         // this.
-                        Mojam_Text_Header.Add("* " + mojamApi1.Mojam_Name + Environment.NewLine);
-                        tmp_Mojam_ID = mojamApi1.Mojam_ID;
+                        Mojam_Text_Header.Add("* " + entry.Mojam_Name + Environment.NewLine);
+                        tmp_Mojam_ID = entry.Mojam_ID;
 
-                        txtMojam.Inlines.Add(new Run(mojamApi1.Text + VersePattern)
+                        txtMojam.Inlines.Add(new Run(entry.Text + VersePattern)
                         {
                             FontSize = 18
                         });
-                        Mojam_Text += mojamApi1.Text + VersePattern;
-                        Mojam_Text_Body.Add(mojamApi1.Text + VersePattern);
+                        Mojam_Text += entry.Text + VersePattern;
+                        Mojam_Text_Body.Add(entry.Text + VersePattern);
                     }
                 });
 
@@ -161,7 +161,7 @@ namespace QuranApp.Pages
             }
             catch (Exception ex)
             {
-                Settings.setLog("Page1 fillDataRoot", ex, Settings.LogTypes.ERROR);
+                Settings.setLog("SearchPage fillDataRootMojam", ex, Settings.LogTypes.ERROR);
             }
             return 0;
         }
@@ -413,8 +413,7 @@ namespace QuranApp.Pages
         private MainWindow getMainWindow()
         {
             // The program's main window, also when the page is shown in a window of its own.
-            MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
-            return mainWindow;
+            return (MainWindow)System.Windows.Application.Current.MainWindow;
         }
         private void showLoader()
         {

@@ -79,8 +79,8 @@ namespace QuranApp.Pages
                 if (isOk)
                 {
                     // Only a return of 1 counts as success.
-                    int returnIndex = Settings.SetSettingApp(nameIDLetters, checkDeleteLetters);
-                    if (returnIndex == 1)
+                    int result = Settings.SetSettingApp(nameIDLetters, checkDeleteLetters);
+                    if (result == 1)
                     {
                         MessageBox.Show("تم الحفظ بنجاح", "", MessageBoxButton.OK);
                         MainWindow window = TreeHelper.TryFindParent<MetroWindow>(this) as MainWindow;
@@ -89,7 +89,7 @@ namespace QuranApp.Pages
                         // MetroTabItem holding a Frame.
                         for (int i = 0; i < window.mainTabs.Items.Count; i++)
                         {
-                            if (((System.Windows.Controls.Frame)((System.Windows.Controls.ContentControl)((MahApps.Metro.Controls.MetroTabItem)window.mainTabs.Items[i]).Content)).Content is SettingsAppPage)
+                            if (((System.Windows.Controls.Frame)((MahApps.Metro.Controls.MetroTabItem)window.mainTabs.Items[i]).Content).Content is SettingsAppPage)
                             {
                                 window.mainTabs.Items.RemoveAt(i);
                                 window.mainTabs.SelectedIndex = 0;
@@ -148,19 +148,19 @@ namespace QuranApp.Pages
 
                     // With no setting or no matching tag, index 0 is selected. Setting
                     // SelectedIndex raises SelectionChanged, which loads the editor for that item.
-                    int selectedValue = 0;
+                    int selectedIndex = 0;
                     if (tableSetting != null)
                     {
                         for (int i = 0; i < TableWeightsLetterNames.Count; i++)
                         {
                             if (TableWeightsLetterNames[i].Tag.ToString() == tableSetting.Value)
                             {
-                                selectedValue = i;
+                                selectedIndex = i;
                                 break;
                             }
                         }
                     }
-                    cmbSourceCalcLetters.SelectedIndex = selectedValue;
+                    cmbSourceCalcLetters.SelectedIndex = selectedIndex;
                 }
                 // A missing setting or any value other than "0" selects Yes.
                 if (settingLetterOpen != null && settingLetterOpen.Value == "0")

@@ -27,10 +27,10 @@ namespace QuranApp.Pages
         {
             // Type 1 opens Facebook and 2 opens Twitter at once. Any other value shows both
             // buttons.
-            if (Type == 1)
+            if (Type == (int)Settings.ShareTpyeFlag.FACEBOOK)
             {
                 btnFacebook_Click(null, null);
-            }else if (Type == 2)
+            }else if (Type == (int)Settings.ShareTpyeFlag.TWITTER)
             {
                 btTwitter_Click(null, null);
             }
@@ -60,7 +60,7 @@ namespace QuranApp.Pages
                 // that navigation cancelled. A null Uri or a missing window ends in the catch.
                 if (e.Uri.AbsolutePath.ToString().ToLower() == "/dialog/return/close" || e.Uri.AbsolutePath.ToString().ToLower() == "/intent/tweet/complete")
                 {
-                    (TreeHelper.TryFindParent<MetroWindow>(this) as Window).Close();
+                    TreeHelper.TryFindParent<MetroWindow>(this).Close();
                     e.Cancel = true;
                 }
             }

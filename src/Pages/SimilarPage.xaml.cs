@@ -136,11 +136,10 @@ namespace QuranApp.Pages
                     Similar_Text = "";
                     // If the selected sura or ayah is missing, FirstOrDefault gives null, this
                     // line throws, and the method returns 0 through the catch.
-                    string orginal = string.Format("سورة {0} - آية رقم ({1}) {2}",
+                    txtOrginal.Text = string.Format("سورة {0} - آية رقم ({1}) {2}",
                         objSura.Sura_Name_Ar,
                         objAyah.Ayah_ID,
                         Environment.NewLine + objAyah.Ayah_Text);
-                    txtOrginal.Text = orginal;
 
 
                     // Type_ID 1 is listed under the 100% heading, and Type_ID 2 or 3 under the

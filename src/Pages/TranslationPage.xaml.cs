@@ -385,51 +385,51 @@ namespace QuranApp.Pages
 					List<int> fromIndexList = new List<int>();
 					List<int> toIndexList = new List<int>();
 					string Text_Copy = Translation_Text_Body[countBody];
-					string mojamSearchedStr = "";
+					string searchedStr = "";
 					// A left-to-right translation has no Arabic marks to step over.
 					bool isLTR = false;
 
-					// Invoke waits for the delegate, so mojamSearchedStr is read on the UI thread
+					// Invoke waits for the delegate, so searchedStr is read on the UI thread
 					// before the length check below.
 					this.Dispatcher.Invoke(async () =>
 					{
-						mojamSearchedStr = txtSearch.Text.Trim();
+						searchedStr = txtSearch.Text.Trim();
 						isLTR = txtTranslation.FlowDirection == FlowDirection.LeftToRight;
 					}, System.Windows.Threading.DispatcherPriority.Background);
 
-					if (mojamSearchedStr.Length > 0)
+					if (searchedStr.Length > 0)
 					{
 						for (int i = 0; i < Text_Copy.Length; i++)
 						{
 							// Only the first character must match exactly. Characters are skipped
 							// only inside a match, never before its start.
-							if (Text_Copy[i] == mojamSearchedStr[0])
+							if (Text_Copy[i] == searchedStr[0])
 							{
-								bool isMojamParaSearchIni = false;
-								int innerFirstMojamLetterI = -1;
-								int innerLastMojamLetterI = -1;
-								int innerMojamCurrI = i;
-								for (int i0 = 0; i0 < mojamSearchedStr.Length; i0++)
+								bool isFoundString = false;
+								int firstIndex = -1;
+								int lastIndex = -1;
+								int textIndex = i;
+								for (int i0 = 0; i0 < searchedStr.Length; i0++)
 								{
-									if (mojamSearchedStr[i0] == Text_Copy[innerMojamCurrI])
+									if (searchedStr[i0] == Text_Copy[textIndex])
 									{
-										if (i0 == 0) innerFirstMojamLetterI = innerMojamCurrI;
-										if (i0 == mojamSearchedStr.Length - 1)
+										if (i0 == 0) firstIndex = textIndex;
+										if (i0 == searchedStr.Length - 1)
 										{
 											// Once the last search character matches, one
 											// following character that isArabicCharsOnly rejects
 											// is pulled into the highlight (right-to-left text
 											// only).
-											if (innerMojamCurrI + 1 < Text_Copy.Length)
+											if (textIndex + 1 < Text_Copy.Length)
 											{
-												if (!isLTR && !GeneralFunctions.isArabicCharsOnly(Text_Copy[innerMojamCurrI + 1].ToString()))
-													innerMojamCurrI++;
+												if (!isLTR && !GeneralFunctions.isArabicCharsOnly(Text_Copy[textIndex + 1].ToString()))
+													textIndex++;
 											}
-											innerLastMojamLetterI = innerMojamCurrI;
+											lastIndex = textIndex;
 											// The outer scan resumes after the match, so matches
 											// never overlap.
-											i = innerMojamCurrI; // just for optimization
-											isMojamParaSearchIni = true;
+											i = textIndex; // just for optimization
+											isFoundString = true;
 											break;
 										}
 									}
@@ -440,23 +440,23 @@ namespace QuranApp.Pages
 										// back, so the same search character is tried again
 										// against the next text character. Any other mismatch
 										// ends this attempt.
-										if (!isLTR && !GeneralFunctions.isArabicCharsOnly(Text_Copy[innerMojamCurrI].ToString())) i0--;
+										if (!isLTR && !GeneralFunctions.isArabicCharsOnly(Text_Copy[textIndex].ToString())) i0--;
 										else
 										{
-											isMojamParaSearchIni = false;
+											isFoundString = false;
 											break;
 										}
 									}
-									innerMojamCurrI++;
+									textIndex++;
 									// If the text ends before every search character has matched,
-									// isMojamParaSearchIni stays false and nothing is recorded.
-									if (innerMojamCurrI >= Text_Copy.Length) break;
+									// isFoundString stays false and nothing is recorded.
+									if (textIndex >= Text_Copy.Length) break;
 								}
 
-								if (isMojamParaSearchIni)
+								if (isFoundString)
 								{
-									fromIndexList.Add(innerFirstMojamLetterI);
-									toIndexList.Add(innerLastMojamLetterI);
+									fromIndexList.Add(firstIndex);
+									toIndexList.Add(lastIndex);
 								}
 							}
 						}
@@ -676,13 +676,13 @@ namespace QuranApp.Pages
 			MainWindow mainWind = getMainWindow();
 			// The share text is the verse heading and text followed by the displayed content.
 			// Facebook uses 1 and Twitter uses 2.
-			mainWind.openSharePage(getUrl(), txtOrginal.Text + Environment.NewLine + Translation_Text, 1);
+			mainWind.openSharePage(getUrl(), txtOrginal.Text + Environment.NewLine + Translation_Text, (int)Settings.ShareTpyeFlag.FACEBOOK);
 		}
 
 		private void btTwitter_Click(object sender, RoutedEventArgs e)
 		{
 			MainWindow mainWind = getMainWindow();
-			mainWind.openSharePage(getUrl(), txtOrginal.Text + Environment.NewLine + Translation_Text, 2);
+			mainWind.openSharePage(getUrl(), txtOrginal.Text + Environment.NewLine + Translation_Text, (int)Settings.ShareTpyeFlag.TWITTER);
 		}
 	}
 }

@@ -47,8 +47,8 @@ namespace QuranApp.Pages
                 // default letter list.
                 if (Name_ID > 0)
                 {
-                   List<LettersWeight> wo = dbUser.LetterWeights_ValuesSet.ToList().Where(r=> r.Name_ID == Name_ID).Select(r=> new LettersWeight(r.Letter, r.Weight)).ToList();
-                    LettersList.ItemsSource = wo;
+                   List<LettersWeight> letters = dbUser.LetterWeights_ValuesSet.ToList().Where(r=> r.Name_ID == Name_ID).Select(r=> new LettersWeight(r.Letter, r.Weight)).ToList();
+                    LettersList.ItemsSource = letters;
                     
                     // Edit and delete are shown only for sets with an ID above 2, so sets 1 and 2
                     // can be viewed here but not changed.
@@ -250,8 +250,8 @@ namespace QuranApp.Pages
                 // empty catch.
                 LetterWeights_Names letterWeights_Names = dbUser.LetterWeights_NamesSet.ToList().Where(r => r.ID == Name_ID).DefaultIfEmpty().FirstOrDefault();
 
-                List<LettersWeight> wo = dbUser.LetterWeights_ValuesSet.ToList().Where(r => r.Name_ID == Name_ID).Select(r => new LettersWeight(r.Letter, r.Weight)).ToList();
-                LettersListAdd.ItemsSource = wo;
+                List<LettersWeight> letters = dbUser.LetterWeights_ValuesSet.ToList().Where(r => r.Name_ID == Name_ID).Select(r => new LettersWeight(r.Letter, r.Weight)).ToList();
+                LettersListAdd.ItemsSource = letters;
 
                 txtLettersName.Text = letterWeights_Names.Name;
                 txtDivisionWay2Required.Text = letterWeights_Names.Division_Way_Value + "";
