@@ -167,15 +167,15 @@ namespace QuranApp.Entities
                     if (this._searchedType2 == 1)
                     {
                         secondaryWords = (from r in db.Ayah_Words
-                                         where r.Word_Root == this._searchedStr2 && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
-                                         select r).ToList();
+                                          where r.Word_Root == this._searchedStr2 && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
+                                          select r).ToList();
 
                     }
                     else if (this._searchedType2 == 3)
                     {
                         secondaryWords = (from r in db.Ayah_Words
-                                         where r.ArabicWordNMAlif == this._searchedStr2 && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
-                                         select r).ToList();
+                                          where r.ArabicWordNMAlif == this._searchedStr2 && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
+                                          select r).ToList();
                     }
                     else if (this._searchedType2 == 5)
                     {
@@ -278,8 +278,8 @@ namespace QuranApp.Entities
                             }
 
                             secondaryWords = (from r in db.Ayah_Words
-                                             where WordIndexList.Contains(r.Word_ID) && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
-                                             select r).ToList();
+                                              where WordIndexList.Contains(r.Word_ID) && r.Sura_ID == CurrenSura_ID && r.Ayah_ID == CurrenAyah_ID
+                                              select r).ToList();
 
                         }
 
@@ -325,10 +325,10 @@ namespace QuranApp.Entities
                 {
                     //---------Search for word root
                     primaryWords = (from r in db.Ayah_Words
-                             where r.Word_Root == this._searchedStr
-                             && r.Sura_ID == CurrenSura_ID
-                             && r.Ayah_ID == CurrenAyah_ID
-                             select r).ToList();
+                                    where r.Word_Root == this._searchedStr
+                                    && r.Sura_ID == CurrenSura_ID
+                                    && r.Ayah_ID == CurrenAyah_ID
+                                    select r).ToList();
 
                 }
                 else if (this._searchedType == (int)GeneralFunctions.PageSearchType.SearchTextbox)
@@ -339,19 +339,19 @@ namespace QuranApp.Entities
                 {
                     //---------Search for word signs encode
                     primaryWords = (from r in db.Ayah_Words
-                             where r.Word_Root == this._searchedStr
-                             && r.Sura_ID == CurrenSura_ID
-                             && r.Ayah_ID == CurrenAyah_ID
-                             select r).ToList();
+                                    where r.Word_Root == this._searchedStr
+                                    && r.Sura_ID == CurrenSura_ID
+                                    && r.Ayah_ID == CurrenAyah_ID
+                                    select r).ToList();
                 }
                 else if (this._searchedType == (int)GeneralFunctions.PageSearchType.WordExactly)
                 {
                     //---------Search for word text 
                     primaryWords = (from r in db.Ayah_Words
-                             where r.Word_Text == this._searchedStr
-                             && r.Sura_ID == CurrenSura_ID
-                             && r.Ayah_ID == CurrenAyah_ID
-                             select r).ToList();
+                                    where r.Word_Text == this._searchedStr
+                                    && r.Sura_ID == CurrenSura_ID
+                                    && r.Ayah_ID == CurrenAyah_ID
+                                    select r).ToList();
 
 
                 }
@@ -359,19 +359,19 @@ namespace QuranApp.Entities
                 {
                     //---------Search for BasicSearchEqaul
                     primaryWords = (from r in db.Ayah_Words
-                             where r.ArabicWordNMAlif == this._searchedStr
-                             && r.Sura_ID == CurrenSura_ID
-                             && r.Ayah_ID == CurrenAyah_ID
-                             select r).ToList();
+                                    where r.ArabicWordNMAlif == this._searchedStr
+                                    && r.Sura_ID == CurrenSura_ID
+                                    && r.Ayah_ID == CurrenAyah_ID
+                                    select r).ToList();
                 }
                 else if (this._searchedType == (int)GeneralFunctions.PageSearchType.WordNonMshklAlif)
                 {
                     //---------Search for البحث في الجروف  الهجائية
                     primaryWords = (from r in db.Ayah_Words
-                             where r.ArabicWordNMAlif == this._searchedStr
-                             && r.Sura_ID == CurrenSura_ID
-                             && r.Ayah_ID == CurrenAyah_ID
-                             select r).ToList();
+                                    where r.ArabicWordNMAlif == this._searchedStr
+                                    && r.Sura_ID == CurrenSura_ID
+                                    && r.Ayah_ID == CurrenAyah_ID
+                                    select r).ToList();
                 }
                 else if (this._searchedType == (int)GeneralFunctions.PageSearchType.Advance)
                 {
@@ -380,10 +380,10 @@ namespace QuranApp.Entities
                     if (this._indexesWordsSearch.Count > 0)
                     {
                         primaryWords = (from r in db.Ayah_Words
-                                 where _indexesWordsSearch.Contains(r.Word_ID)
-                                 && r.Sura_ID == CurrenSura_ID
-                                 && r.Ayah_ID == CurrenAyah_ID
-                                 select r).ToList();
+                                        where _indexesWordsSearch.Contains(r.Word_ID)
+                                        && r.Sura_ID == CurrenSura_ID
+                                        && r.Ayah_ID == CurrenAyah_ID
+                                        select r).ToList();
                     }
                     else
                     {
@@ -414,8 +414,8 @@ namespace QuranApp.Entities
                     List<Rasm> list = db.RasmSet.Where(r => r.OccID == this._OccID).ToList();
                     List<string> listRasmWord = list.Select(r => r.ArabicWordNMAlif).ToList();
                     primaryWords = (from r in db.Ayah_Words
-                             where listRasmWord.Contains(r.Word_Text_2)
-                             select r).ToList();
+                                    where listRasmWord.Contains(r.Word_Text_2)
+                                    select r).ToList();
                 }
 
 
